@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class Unique : MonoBehaviour {
+
+    public string x;
+
+    public string y;
+
+   
+}

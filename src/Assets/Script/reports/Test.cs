@@ -1,0 +1,7 @@
+using UnityEngine;
+using static BasicClass;
+
+public class Test : MonoBehaviour
+{
+    public AnimatorOverrideController controler;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Label : MonoBehaviour {
+
+    public string labelName;
+
+}

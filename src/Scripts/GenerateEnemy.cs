@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class GenerateEnemy : MonoBehaviour
+{
+    public void Awake()
+    {
+    }
+};

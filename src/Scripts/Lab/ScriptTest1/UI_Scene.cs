@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Image = UnityEngine.UI.Image;
+
+public class UI_Scene : SceneBehaviour
+{
+    public override SceneType GetSceneType()
+    {
+        return SceneType.Title;
+    }
+}

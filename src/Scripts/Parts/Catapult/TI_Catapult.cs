@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class TI_Catapult : TI_TestBase
+{
+
+}

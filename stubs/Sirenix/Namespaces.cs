@@ -1,0 +1,17 @@
+// Stand-in for Sirenix Odin Inspector: the game imports the namespaces Sirenix and
+// Sirenix.Utilities without using anything from them; these small types keep them in being.
+namespace Sirenix
+{
+    public static class OdinInfo
+    {
+        public const string Description = "Stand-in for the Odin inspector attributes";
+    }
+}
+
+namespace Sirenix.Utilities
+{
+    public static class UtilitiesInfo
+    {
+        public const string Description = "Stand-in namespace, no members used";
+    }
+}

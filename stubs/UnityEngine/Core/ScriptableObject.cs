@@ -1,0 +1,35 @@
+// Stand-in for UnityEngine (Unity engine): ScriptableObject, a data asset with Awake/OnEnable.
+using System;
+
+namespace UnityEngine
+{
+    public class ScriptableObject : Object
+    {
+        internal bool m_Awoken;
+
+        public ScriptableObject() { }
+
+        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            if (type == null || !typeof(ScriptableObject).IsAssignableFrom(type) || type.IsAbstract)
+            {
+                Debug.LogError("Instance of " + type + " couldn't be created.");
+                return null;
+            }
+            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            EngineHost.AwakeScriptable(so);
+            return so;
+        }
+
+        public static ScriptableObject CreateInstance(string className)
+        {
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+                foreach (var t in asm.GetTypes())
+                    if (t.Name == className && typeof(ScriptableObject).IsAssignableFrom(t)) return CreateInstance(t);
+            Debug.LogError("Instance of " + className + " couldn't be created because there is no script with that name.");
+            return null;
+        }
+    }
+}

@@ -184,7 +184,7 @@ public class MoveAction : MonoBehaviour , IPausable
             return;
         }
 
-        if (!DontReflectSpeedToAnimation && isMoving && (_groundChecker.state == GroundChecker.State.Ground))
+        if (!DontReflectSpeedToAnimation && isMoving && _groundChecker.isGround)
         {
             animator.speed = currentAdditiveRate;
         }

@@ -189,6 +189,7 @@ public class CookMask : EnemyBase
             }
         }
 
+        yield return null;
         this._SetState(State.Action);
     }
 

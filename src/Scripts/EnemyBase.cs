@@ -153,6 +153,7 @@ public class EnemyBase : MonoBehaviour
         {
             return;
         }
+        if (this.m_SequenceManager == null) this.m_SequenceManager = Finder.GetManager<SequenceManager>();
         if (this.m_SequenceManager != null && this.m_SequenceManager.isStateGame)
         {
             this.Setup();
@@ -238,7 +239,7 @@ public class EnemyBase : MonoBehaviour
         yield return null;
 
         // 抜け判定終了待ち
-        while (this.CommonGachaGachaSystem.Update() != ELapseResult.End)
+        while (this.CommonGachaGachaSystem.Update() == GachaGachaSystem.TypeStatus.Running)
         {
             this.m_PlayerControler.SetPosition((Vector2)bindPos.position);
             yield return null;

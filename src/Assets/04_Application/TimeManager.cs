@@ -46,12 +46,14 @@ public class TimeManager : ManagerBase
 		if(uiManager.UIConfiguration.EndExection())
 		{
 			isPause = false;
+			isAllPause = false;
 			Time.timeScale = 1f;
 		}
 	}
 
     public void Update()
     {
+        if (!setupOk) return;
         if (inputManager.GetButtonDown(InputValue.Pause))
         {
             if (sequenceManager.definiteDead || !sequenceManager.isStateGame)

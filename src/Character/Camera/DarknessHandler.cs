@@ -60,6 +60,11 @@ public class DarknessHandler : MonoBehaviour {
     CameraManager cameraManager { get; set; }
 
     /// <summary>
+    /// 最後に反映した暗幕設定
+    /// </summary>
+    private bool? _enableDarkMask = null;
+
+    /// <summary>
     /// 初期化
     /// </summary>
     void Awake() {
@@ -107,12 +112,15 @@ public class DarknessHandler : MonoBehaviour {
         }
         
 
-        // 暗幕を出すかどうか
-        if (!cameraManager.parameter.enableDarkMask) {
-            mode = Mode.None;
-        }
-        else { 
-            mode = Mode.FollowMask; 
+        // 暗幕を出すかどうか(設定が切り替わった時だけ反映し、選ばれたモードを毎フレーム上書きしない)
+        if (_enableDarkMask != cameraManager.parameter.enableDarkMask) {
+            _enableDarkMask = cameraManager.parameter.enableDarkMask;
+            if (!cameraManager.parameter.enableDarkMask) {
+                mode = Mode.None;
+            }
+            else { 
+                mode = Mode.FollowMask; 
+            }
         }
 
         // シーンの状態が変化がないかチェック

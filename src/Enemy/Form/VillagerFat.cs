@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
-using static Util.Landscape.Opp;
 
 namespace Enemy.Farm
 {

@@ -4,7 +4,6 @@ using Sirenix.OdinInspector;
 using System.Collections;
 using UniRx;
 using UnityEngine;
-using static Util.Landscape.Opp;
 
 namespace Enemy.Farm
 {

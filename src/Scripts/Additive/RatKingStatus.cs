@@ -92,7 +92,7 @@ public class RatKingStatus : AdditiveStatus
 
             case State.Down:
                 var ret = m_GachaGacha.Update();
-                if (ret == GachaGachaSystem.Ret.Success)
+                if (ret == GachaGachaSystem.TypeStatus.Success)
                 {
                     if (m_ResumeWait <= 0)
                     {

@@ -52,7 +52,7 @@ namespace AreaSearch
         public float OneWidth => m_Rect.width / m_DivideNumH;
 
         public Vector2 BasePosition => (Vector2)transform.position + m_Rect.position;
-        public Vector2 LeftDownPosition => transform.position + m_Rect.width * 0.5f * Vector3.left + m_Rect.height * 0.5f * Vector3.down;
+        public Vector2 LeftDownPosition => transform.position + (Vector3)m_Rect.position + m_Rect.width * 0.5f * Vector3.left + m_Rect.height * 0.5f * Vector3.down;
 
         public List<Vector2Int> InvalidLists { get; private set; }
         public AreaSearchRect LatestStartRect { get; private set; }

@@ -27,6 +27,7 @@ public class TransitionManager : ManagerBase
         SequenceManager manager = null;
         do{
             manager = Finder.GetManager<SequenceManager>();
+            yield return null;
         }while( null == manager );
 
         yield return StartCoroutine( manager.ResisterUIScene( "Transition" ) );

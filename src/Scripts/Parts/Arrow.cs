@@ -69,15 +69,14 @@ public class Arrow : MonoBehaviour,IPausable
 
     void FixedUpdate() {
         if( _isPaused ){ return; }
-        if( disableRotateAnimation ){ return; }
-        if( rotateType == RotateType.OnlyHit ) { return; }
-        _UpdateRotation();
-    
         if( _isCallAttach ){
             // 当たったら無効に
             weapon.disable = true;
             _isCallAttach = false;
         }
+        if( disableRotateAnimation ){ return; }
+        if( rotateType == RotateType.OnlyHit ) { return; }
+        _UpdateRotation();
     }
 
     private void _UpdateRotation(){
@@ -121,7 +120,7 @@ public class Arrow : MonoBehaviour,IPausable
         do {
             yield return null;
             state = animator.GetCurrentAnimatorStateInfo(0);
-        } while( state.normalizedTime >= 1 );
+        } while( state.normalizedTime < 1 );
         Destroy( gameObject );
     }
 

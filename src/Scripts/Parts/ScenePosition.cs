@@ -1,6 +1,6 @@
 using NORROVIO;
 using UnityEngine;
-using static NORROVIO.Common;
+using NORROVIO.Common;
 using Object = UnityEngine.Object;
 
 public class ScenePosition : MonoBehaviour {

@@ -106,7 +106,7 @@ public class Spider_Status : AdditiveStatus
         _time -= UnityEngine.Time.deltaTime;
         bool bDestroy = (_time < 0.0f);
 
-        if (_gachaGachaSystem.Update() == GachaGachaSystem.Ret.Success)
+        if (_gachaGachaSystem.Update() == GachaGachaSystem.TypeStatus.Success)
         {
             bDestroy = true;
         }

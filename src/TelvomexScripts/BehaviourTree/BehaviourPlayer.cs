@@ -356,7 +356,7 @@ namespace NORROVIO.BehaviourTree
 			if (this._rigidbody2D_Controller == null) {
 				return false;
 			}
-			if( this._rigidbody2D_Controller.mode != Rigidbody2D_Controler.MODE.NORMAL ){
+			if( this._rigidbody2D_Controller.mode != Rigidbody2D_Controler.Mode.Ground ){
 				return false;
 			}
 			if (this._groundChecker.isGround == false) {

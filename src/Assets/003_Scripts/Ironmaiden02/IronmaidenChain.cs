@@ -93,6 +93,7 @@ public class IronmaidenChain : EnemyBase
             return;
         }
 
+        m_State = inState;
         switch (inState)
         {
             case State.Wait:
@@ -111,7 +112,6 @@ public class IronmaidenChain : EnemyBase
                 StartCoroutine(_HoldEnd());
                 break;
         }
-        m_State = inState;
     }
 
     // wait
@@ -165,6 +165,7 @@ public class IronmaidenChain : EnemyBase
         m_PlayerKnockBack.DisableKnockBack();
         if (!m_PlayerControler.Bind(this.gameObject, true))
         {
+            m_PlayerKnockBack.EnableKnockBack();
             _SetState(State.Wait);
             yield break;
         }
@@ -177,7 +178,7 @@ public class IronmaidenChain : EnemyBase
         m_Animator.Play("hold_loop");
         
         m_GachaGachaSystem = new GachaGachaSystem(m_GachaGachaData);
-        while (m_GachaGachaSystem.Update() != GachaGachaSystem.State.End)
+        while (m_GachaGachaSystem.Update() == GachaGachaSystem.TypeStatus.Running)
         {
             m_PlayerControler.transform.position = this.transform.position + m_OffsetPos;
             yield return null;

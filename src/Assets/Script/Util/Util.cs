@@ -19,7 +19,7 @@ public class Util
 
 
     // Rijndael暗号を使用するオブジェクトの作成（自作）
-    private static System.Security.Cryptography.RijndaelManaged aes;
+    private static RijndaelCipher aes;
 
 
 
@@ -70,13 +70,13 @@ public class Util
 
     //------------------private------------------
 
-    static RijndaelManaged aesManaged
+    static RijndaelCipher aesManaged
     {
         get
         {
             if (aes == null)
             {
-                aes = new RijndaelManaged();
+                aes = new RijndaelCipher();
                 aes.KeySize = 256;//256或128
                 aes.BlockSize = 256;//防止初始向量(IV)长度和密码长度不同
                 aes.Mode = CipherMode.CBC;

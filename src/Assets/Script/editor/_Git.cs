@@ -84,7 +84,7 @@ public class RoperDark : EnemyBase
         if(m_isBind == true)
         {
             // ガチャを終えた判定
-            if (m_GachaGachaSystem.Update() == GachaGachaSystem.State.Complete)
+            if (m_GachaGachaSystem.Update() == GachaGachaSystem.TypeStatus.Success)
             {
                 _FinishedRestraintState();
             }

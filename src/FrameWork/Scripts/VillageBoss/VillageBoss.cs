@@ -6,7 +6,6 @@ using UnityEngine;
 using Sirenix.OdinInspector;
 using Effekseer;
 
-using NORROVIO.Character.Enemy;
 
 // ビレッジのボス
 public class VillageBoss : MonoBehaviour, ISequenceObserver

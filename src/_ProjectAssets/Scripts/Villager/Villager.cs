@@ -341,7 +341,7 @@ public class Villager : EnemyBase
         //拘束処理
         m_Animator.Play("hold_loop");
         m_GachaGachaSystem = new GachaGachaSystem(m_GachaGachaData);
-        while (m_GachaGachaSystem.Update() != Result.Release) yield return null;
+        while (m_GachaGachaSystem.Update() != GachaGachaSystem.TypeStatus.Success) yield return null;
         if (m_PlayerDeadAction.isDied) yield break;
         m_GachaGachaSystem = null;
 
@@ -406,7 +406,7 @@ public class Villager : EnemyBase
         var parasite = Instantiate(m_VillagerParasite);
         parasite.transform.parent = this.transform.parent;
         parasite.transform.position = m_OutPosition.position;
-        var gravity = parasite.GetComponent<Rigidbody2D>().gravityScale * Physics.gravity.y;
+        var gravity = parasite.GetComponent<Rigidbody2D>().gravityScale * Physics2D.gravity.y;
         Vector2 initialVelocity = CommonUtillity.CalcCatapultSpeed(m_PlayerBody.transform.position - m_OutPosition.position, gravity, m_ParasiteTime);
         parasite.GetComponent<Rigidbody2D>().velocity = initialVelocity;
         parasite.Setup();

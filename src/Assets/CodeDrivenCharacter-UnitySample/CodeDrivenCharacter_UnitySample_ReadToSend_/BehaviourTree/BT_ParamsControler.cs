@@ -10,7 +10,7 @@ namespace NORROVIO.BehaviourTree
     public class BT_ParamsControler : ParamsControler_Base
     {
         public Stage stage { get; private set; }
-        public Dictionary<string, BT_Object> dictBtParamStage { get; private set; }
+        public Dictionary<string, BT_Object> dictBtParamStage { get; private set; } = new Dictionary<string, BT_Object>();
         public void Start(Node inNodeParent)
         {
             nodeParent = inNodeParent;

@@ -41,7 +41,7 @@ namespace NORROVIO.BehaviourTree
             }
             var btObject = _GetBtObject(label).param;
             btObject.path = path;
-            _SetBtObject(label, _GetBaseTypeFloat(btObject));
+            _SetBtObject(label, _GetBaseTypeFloatArray(btObject));
         }
 
         public void UpdateGameObject(string label, GameObject targetObject)
@@ -315,7 +315,7 @@ namespace NORROVIO.BehaviourTree
             }
 
             try {
-                Match m = Regex.Match(param.path, @"(\w+):(\d+\.\d|\d+):(\d+\.\d|\d+)");
+                Match m = Regex.Match(param.path, @"(\w+):(\d+\.\d+|\d+):(\d+\.\d+|\d+)");
                 if (m.Success && m.Groups.Count == 4) {
                     string randTag = m.Groups[1].Value;
                     var tmp = true;

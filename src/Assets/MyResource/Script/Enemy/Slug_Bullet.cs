@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
 using UniRx.Triggers;
-using CommonExtensions;
 using Sirenix.OdinInspector;
 
 /// <summary>

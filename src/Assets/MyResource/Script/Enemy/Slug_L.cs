@@ -5,7 +5,6 @@ using UnityEngine;
 using Sirenix.OdinInspector;
 using UniRx;
 using UniRx.Triggers;
-using CommonExtensions;
 
 /// <summary>
 /// Slug_L型 雑魚敵（砲台系）

@@ -67,7 +67,7 @@ public sealed class UI_Labine : MonoBehaviour
 
         if (SequenceManager.isGallery == true) return; // ギャラリーは強制的にノーマルの顔
 
-        if (CurrentStatus == null && status != null)
+        if (status != null && status != CurrentStatus)
         {
             CurrentIsAdditiveStatus = true;
             isChanged = true;

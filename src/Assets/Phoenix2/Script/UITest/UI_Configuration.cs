@@ -5,6 +5,7 @@ using System.Text;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
+using InputSystem;
 
 public class UI_Configuration : MonoBehaviour
 {

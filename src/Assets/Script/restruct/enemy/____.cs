@@ -255,6 +255,7 @@ public class Slug : EnemyBase
 				if (m_MoveAction.MoveUseDirection(m_MoveSpeed) == false)
 				{
 					_SetState(State.Wait);
+					return;
 				}
 				break;
 			// 移動不可時の待機

@@ -6,6 +6,7 @@ using System.Linq;
 using System.IO;
 using System;
 using UniRx;
+using InputSystem;
 
 [Serializable]
 public class SaveData : ISerializationCallbackReceiver
@@ -96,28 +97,28 @@ public class SaveData : ISerializationCallbackReceiver
             escapeKeyCode = defaultEscape_PS4;
         }
 
-        inputDatasArray[(int)InputValue.A] = new InputDatas() {
+        inputDatasArray[(int)InputValue.Jump] = new InputDatas() {
             m_OneInputArray = new OneInput[] {
                 new OneInput(){ m_InputType = InputType.Key, m_KeyCode = KeyCode.Z },
                 new OneInput(){ m_InputType = InputType.Key, m_KeyCode = KeyCode.Keypad0 }
             }
         };
 
-        inputDatasArray[(int)InputValue.B] = new InputDatas() {
+        inputDatasArray[(int)InputValue.Attack] = new InputDatas() {
             m_OneInputArray = new OneInput[] {
                 new OneInput(){ m_InputType = InputType.Key, m_KeyCode = KeyCode.X },
                 new OneInput(){ m_InputType = InputType.Key, m_KeyCode = KeyCode.Keypad2 }
             }
         };
 
-        inputDatasArray[(int)InputValue.X] = new InputDatas() {
+        inputDatasArray[(int)InputValue.Shoot] = new InputDatas() {
             m_OneInputArray = new OneInput[] {
                 new OneInput(){ m_InputType = InputType.Key, m_KeyCode = KeyCode.C },
                 new OneInput(){ m_InputType = InputType.Key, m_KeyCode = KeyCode.Keypad1 }
             }
         };
 
-        inputDatasArray[(int)InputValue.Special] = new InputDatas() {
+        inputDatasArray[(int)InputValue.Pause] = new InputDatas() {
             m_OneInputArray = new OneInput[] {
                 new OneInput(){ m_InputType = InputType.Key, m_KeyCode = KeyCode.Escape },
                 new OneInput(){ m_InputType = InputType.Key, m_KeyCode = escapeKeyCode }

@@ -30,7 +30,7 @@ namespace InputSystem
             {
                 foreach(var input in dataManager.saveData.inputDatasArray[index].m_OneInputArray)
                 {
-                    if(input.m_InputType == InputType.KeyCode)
+                    if(input.m_InputType == InputType.Key)
                     {
                         if(input.m_KeyCode == code)
                         {

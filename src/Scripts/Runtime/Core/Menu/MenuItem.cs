@@ -2,6 +2,7 @@ using NORROVIO.Localize;
 using Sirenix.OdinInspector;
 using System;
 using System.Collections.Generic;
+using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -51,6 +51,7 @@ namespace Menu
 
         private MenuItemDataBase[] m_MenuItemDataArray;
         public Action<MenuItem> m_DecideAction;
+        public Action<MenuItem> m_DecideBeforeAction;
         public Action<MenuItem> m_CanceledAction;
         public Func<bool> m_DecideValidateFunc;
         public MenuEventCoroutine m_EventCoroutine;
@@ -65,15 +66,17 @@ namespace Menu
             MenuItemDataBase[] menuItems,
             System.Action<MenuItem> menuItemAction = null,
             Action<MenuItem> canceledAction = null,
-            Action<MenuItem> decideAction = null,
+            Action<MenuItem> onDecide = null,
             Func<bool> decideValidateFunc = null,
-            MenuEventCoroutine eventCoroutine = null
+            MenuEventCoroutine eventCore = null,
+            Action<MenuItem> onDecideBefore = null
             )
         {
             m_CanceledAction = canceledAction;
-            m_DecideAction = decideAction;
+            m_DecideAction = onDecide;
+            m_DecideBeforeAction = onDecideBefore;
             m_DecideValidateFunc = decideValidateFunc;
-            m_EventCoroutine = eventCoroutine;
+            m_EventCoroutine = eventCore;
             m_InputManager = Finder.GetManager<InputManager>();
             m_SoundManager = Finder.GetManager<SoundManager>();
 
@@ -230,6 +233,18 @@ namespace Menu
             IsExecMenuEventCoroutine = false;
         }
 
+        private IEnumerator ExecDecideEvent(MenuItemDataBase data, System.Action action)
+        {
+            // 決定の直前処理を先に済ませる
+            yield return StartCoroutine(ExecEventWait(MenuEventType.Before, data, () => {
+                if (m_DecideBeforeAction != null)
+                {
+                    m_DecideBeforeAction(m_ItemList[OnCursorIndex]);
+                }
+            }));
+            yield return StartCoroutine(ExecEventWait(MenuEventType.Decide, data, action));
+        }
+
 
         public void Update()
         {
@@ -311,7 +326,7 @@ namespace Menu
                 }
 
 
-                StartCoroutine(ExecEventWait(MenuEventType.Decide, m_MenuItemDataArray[OnCursorIndex], ()=> {
+                StartCoroutine(ExecDecideEvent(m_MenuItemDataArray[OnCursorIndex], ()=> {
                     if (OnCursorIndex != SelectedIndex)
                     {
                         if (SelectedIndex >= 0)

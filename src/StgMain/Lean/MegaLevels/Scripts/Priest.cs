@@ -69,6 +69,7 @@ public class Priest : EnemyBase
 	}
 	public void StartBattle()
 	{
+		StopAllCoroutines();
 		StartCoroutine(_Attack());
 	}
 	IEnumerator _Wait()

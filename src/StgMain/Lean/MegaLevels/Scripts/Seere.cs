@@ -25,7 +25,7 @@ public class Seere : EnemyBase
 		yield return null;
 		yield return new WaitWhile(() => m_Animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1.0f);
 
-		var posFrom = transform.position;
+		var posFrom = m_BaseTrs.position;
 		var posTo = GetPosTo();
 		var offset = transform.position - m_BaseTrs.position;
 

@@ -21,7 +21,7 @@ public class ParasiteShooterVillage : ParasiteShooterBase {
 	private bool		m_IsShoot		= false;
 	private Animator	m_Animator		= null;
 
-	private void Awake()
+	private void Start()
 	{
 		PlayerControler player = GameObject.FindGameObjectWithTag( "Player" ).GetComponent<PlayerControler>();
 		m_PlayerBody = player.transform.Find( "body" ).GetComponent<Collider2D>();

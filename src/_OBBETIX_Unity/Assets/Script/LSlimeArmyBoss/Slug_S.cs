@@ -258,7 +258,7 @@ public class Slug_S : EnemyBase
 
 		StartCoroutine( _AwakeSlags() );
 		var state = m_GachaGachaSystem.Update();
-		while( state == GachaGachaSystem.State.Continue )
+		while( state == GachaGachaSystem.TypeStatus.Running )
 		{
 			yield return null;
 			state = m_GachaGachaSystem.Update();

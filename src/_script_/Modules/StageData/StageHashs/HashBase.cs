@@ -19,6 +19,7 @@ public class HashBase<T, I, S> where T : struct where I : struct where S : struc
 	{
 		m_IntDict.Clear();
 		m_BoolDict.Clear();
+		m_StringDict.Clear();
 		EditorSetup();
 	}
 

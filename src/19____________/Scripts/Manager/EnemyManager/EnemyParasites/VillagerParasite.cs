@@ -291,7 +291,7 @@ public class VillagerParasite : EnemyBase
 		dummyPoint.GetComponent<Collider2D>().enabled = true;
 		rigidbody2D.velocity = Vector2.zero;
 
-		while (m_GachaGachaSystem.Update() == GachaGachaSystem.State.GachaGachaNow)
+		while (m_GachaGachaSystem.Update() == GachaGachaSystem.TypeStatus.Running)
 		{
 			if (m_BindPosition != null)
 				m_PlayerControler.SetPosition(m_BindPosition.position);

@@ -207,7 +207,7 @@ public class SequenceManager : ManagerBase
         _sequence = seq;
     }
 
-    public void ChangeScene(string inSceneName, string changePositionName)
+    public void ChangeScene(string inSceneName, string changePositionName = "")
     {
         nowChanging = true;
         _nextSceneName = inSceneName;
@@ -340,7 +340,7 @@ public class SequenceManager : ManagerBase
 
     public void NotifyAllObservers_ManagerSetupEnded()
     {
-        ISequenceObserver[] arraySeqObs = Finder.GetAllObjectsInChidren<ISequenceObserver>(GameObject.FindGameObjectWithTag("Root"));
+        ISequenceObserver[] arraySeqObs = Finder.GetAllObjectsInChidren<ISequenceObserver>(GameObject.FindGameObjectWithTag("Root")).ToArray();
         for (int i = 0; i < arraySeqObs.Length; i++)
         {
             arraySeqObs[i].NotifyManagerSetupEnded();
@@ -351,7 +351,7 @@ public class SequenceManager : ManagerBase
 
     public ScenePosition GetScenePosition()
     {
-        ScenePosition[] arrayScenePos = Finder.GetAllObjectsInChidren<ScenePosition>(GameObject.FindGameObjectWithTag("Root"));
+        ScenePosition[] arrayScenePos = Finder.GetAllObjectsInChidren<ScenePosition>(GameObject.FindGameObjectWithTag("Root")).ToArray();
         for (int i = 0; i < arrayScenePos.Length; i++)
         {
             ScenePosition scenePos = arrayScenePos[i];

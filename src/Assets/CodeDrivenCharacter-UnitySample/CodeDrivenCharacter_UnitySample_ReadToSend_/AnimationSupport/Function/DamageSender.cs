@@ -16,6 +16,7 @@ namespace NORROVIO.AnimationSupport.Function
             GameObject playerObject = GameObject.FindGameObjectWithTag("Player");
             if (playerObject == null) {
                 Debug.Log("Player is null");
+                return;
             }
             targetPlayer = playerObject.GetComponent<AttackTarget>();
             if (targetPlayer == null) {

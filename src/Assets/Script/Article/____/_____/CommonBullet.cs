@@ -59,6 +59,7 @@ public class CommonBullet : EnemyBase
         m_PlayerControler = GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerControler>();
         m_PlayerBody = m_PlayerControler.transform.Find("body").GetComponent<Collider2D>();
 
+        velocity = GetComponent<Rigidbody2D>().velocity;
         m_DirectionValue = velocity.x >= 0 ? 1 : -1;
 
         if (m_IgnoreGroundHit == false)

@@ -45,7 +45,7 @@ namespace Enemy.Laboratory
         public void Attack()
         {
             Setup();
-            StartCoroutine(_Attack());
+            _SetState(State.Attack);
         }
 
         void _SetState(State inState,int argument = 0)

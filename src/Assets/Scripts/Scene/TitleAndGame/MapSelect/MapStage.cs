@@ -75,7 +75,7 @@ public class MapStage : MonoBehaviour {
 		var saveData = dataManager.saveData;
 
 		// 解放フラグを確認して表示を切り替える
-		this.isOpen = (m_OpenFlag == FlagID.none || saveData.IsFlag(m_OpenFlag));
+		this.isOpen = (m_OpenFlag == FlagID.None || saveData.IsFlag(m_OpenFlag));
 		this.gameObject.SetActive(this.isOpen);
 
 		// クリア状態を確認

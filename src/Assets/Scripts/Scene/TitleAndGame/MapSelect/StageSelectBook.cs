@@ -83,8 +83,8 @@ public class StageSelectBook : MonoBehaviour,ISequenceObserver {
 		_cursorStartLocalPosition = _stageSelectCursor.transform.localPosition;
 		_mapSelectAnimator = GameObject.Find("MapSelect").GetComponent<Animator>();
 		_SelectListObject = _mapSelectAnimator.transform.Find("stage_list").gameObject;
-		_mapSelectAnimator.gameObject.SetActive(false);
 		m_MapStageArray = _mapSelectAnimator.GetComponentsInChildren<MapStage>();
+		_mapSelectAnimator.gameObject.SetActive(false);
 
 		inputManager = Finder.GetManager<InputManager>();
 

@@ -32,7 +32,7 @@ namespace Enemy.Farm {
 		protected override void SetupAll () {
 			base.SetupAll();
 			Physics2D.IgnoreCollision(m_IgnoreCollider2DA, m_IgnoreCollider2DB);
-			_SetState(State.Wait);
+			StartCoroutine(_Wait());
 		}
 		public override void Update () {
 			base.Update();

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Game;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Assertions;

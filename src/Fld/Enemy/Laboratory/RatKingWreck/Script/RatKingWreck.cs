@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using static Enemy.Laboratory.Constants;
 using UniRx;
 using UniRx.Triggers;
 using Sirenix.OdinInspector;
@@ -263,7 +262,7 @@ namespace Enemy.Laboratory
         private IEnumerator _Hold()
         {
             bool isDownHold = m_HoldWallCheckArea.IsTouchingLayers(GROUND_LAYER_MASK);
-            yield return StartCoroutine(CommonHold(m_HoldData, onClipEnd: null, removeDelegate: true, wreckDamage: false, isDownHold));
+            yield return StartCoroutine(CommonHold(m_HoldData, offCollisionFunc: null, offBody: true, manualRelease: false, isDownHold));
 
             if (m_PlayerDeadAction.isDied) { yield break; }
             _SetState(State.Wait);

@@ -56,7 +56,7 @@ namespace NORROVIO.BehaviourTree
 			children.Sort((Node nodeA, Node nodeB) => (int)((nodeA.dataGUI.rect.x - nodeB.dataGUI.rect.x) * 1000f));
 		}
 
-		protected override void OnStart()
+		protected override void OnSetReady()
 		{
 			arrayResult = new TypeStatus[children.Count];
 			for (int i = 0; i < arrayResult.Length; i++)

@@ -42,9 +42,9 @@ namespace NORROVIO.BehaviourTree
 			}
 
 			// 持ち主が一緒か
-			if (data.checkOwner)
+			if (!data.checkOwner)
 			{
-				return TypeStatus.Failure;
+				return TypeStatus.Success;
 			}
 			else if (_ownerCheck == additive.weaponOwner)
 			{

@@ -18,6 +18,7 @@ namespace NORROVIO.BehaviourTree
 		Animator _animator;
 
 		bool _isFirst;
+		TypeStatus m_status;
 
 		protected override void OnStart()
 		{

@@ -43,7 +43,7 @@ namespace NORROVIO_UI
 			if (this.playerManager == null)
 				return;
 
-			this._GetStateNow ();
+			this._stateCurrent = this._GetStateNow ();
 			this._stateNext = _stateCurrent;
 			animatorHP.Play ("HP_" + _stateCurrent);
 			this._actionCurrent = _ExecAction_Check;

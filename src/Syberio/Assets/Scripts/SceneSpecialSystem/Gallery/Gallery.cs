@@ -1,14 +1,10 @@
-using Data.Item.Definition;
 using Manager;
 using Manager.Costume;
-using Manager.Map;
-using Map.Trap;
 using Menu;
 using Sirenix.OdinInspector;
 using System;
 using System.Collections;
 using System.Linq;
-using UI.Main.Common;
 using UnityEngine;
 using UnityEngine.UI;
 

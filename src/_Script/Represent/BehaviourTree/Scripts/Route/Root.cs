@@ -32,5 +32,10 @@ public class Root : Node
 
 		return retBehaviourTreeStatus;
 	}
+
+	[System.Serializable]
+	public struct Data
+	{
+	}
 }
 }

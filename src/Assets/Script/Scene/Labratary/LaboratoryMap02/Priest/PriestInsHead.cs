@@ -275,10 +275,10 @@ namespace Enemy.Laboratory
 			yield return this.StartCoroutine(
 				this.CommonHold(
 					this.m_HoldData,
-					onEndHold:null ,
-					isPlayerPosition:true ,
-					isEndVelocityReset:false ,
-					isSetBinded:false
+					offCollisionFunc:null ,
+					offBody:true ,
+					manualRelease:false ,
+					inverseRelease:false
 				)
 			) ;
 			

@@ -107,13 +107,13 @@ public class InputUtil
 
         for (int i = 0; i < joystickNames.Length; i++)
         {
-            if (joystickNames[i].Length > 15)
-            {
-                return DefaultStickType.PS4;
-            }
-            else if (joystickNames[i].Length > 30)
+            if (joystickNames[i].Length > 30)
             {
                 return DefaultStickType.XBox;
+            }
+            else if (joystickNames[i].Length > 15)
+            {
+                return DefaultStickType.PS4;
             }
         }
 

@@ -322,7 +322,7 @@ public class PlayerManager : ManagerBase
     {
         if(_hpStatus == null)
         {
-            return 1.0f;
+            return 100.0f;
         }
 
         return _hpStatus.rate;

@@ -350,7 +350,7 @@ namespace Enemy.Laboratory
         }
         IEnumerator _Hold()
         {
-            yield return StartCoroutine(CommonHold(m_HoldData, onTargetChangheMove: true, onEnded: true, onDead: false));
+            yield return StartCoroutine(CommonHold(m_HoldData, offBody: true, manualRelease: true, inverseRelease: false));
             if (m_PlayerDeadAction.isDied)
             {
                 yield break;
@@ -387,7 +387,7 @@ namespace Enemy.Laboratory
                 _SetState(State.Wait);
                 yield break;
             }
-            var gravity = m_RigidbodyControler.defaultGravity * Physics.gravity.y * m_GravityRate;
+            var gravity = m_RigidbodyControler.defaultGravity * Physics2D.gravity.y * m_GravityRate;
 
             var ySpeed = -0.5f * achieveTime * gravity;
 

@@ -1,0 +1,4 @@
+// RatKingWreckGameOver が参照する名前空間
+namespace QuickStart_PlayerSystem
+{
+}

@@ -1,0 +1,4 @@
+// InputManager が参照する名前空間
+namespace HelperSecond
+{
+}

@@ -58,7 +58,7 @@ public class Underground4 : MonoBehaviour, ISequenceObserver
 
     IEnumerator ExecCoroutine()
     {
-        m_ChangeScene.changeSceneProp.Subscribe(changeScene =>
+        m_ChangeScene.changeSceneProp.Where(changeScene => changeScene != null).Subscribe(changeScene =>
         {
             Finder.GetManager<DataManager>().StageHash.SetBool(HashConst.StageBoolConst.ID.FROM_UNDER_GROUND_4, true);
             Finder.GetManager<SequenceManager>().ignoreNextStageBgmClipSetting = true;

@@ -18,7 +18,7 @@ namespace AreaSearch
         // ワールド座標でのマスの中心
         public Vector2 WorldPosition { get; private set; }
 
-        // 下方向の探索深さ内にコリジョンがある＝立てるマス
+        // マスの中心が空いていて、下方向の探索深さ内にコリジョンがある＝立てるマス
         public bool IsGroundPoint { get; private set; }
 
         // つながっているマス
@@ -31,6 +31,8 @@ namespace AreaSearch
         public AreaSearchRect FromRect { get; set; }
         public AreaSearchRect ToRect { get; set; }
 
+        private static readonly Collider2D[] s_OverlapBuffer = new Collider2D[1];
+
         public AreaSearchRect(int index, AreaSearchManager owner, Rect localRect, Vector2 basePos, float searchDepth, LayerMask layer)
         {
             Index = index;
@@ -38,7 +40,8 @@ namespace AreaSearch
             GridY = index / owner.m_DivideNumH;
             Position = localRect.position;
             WorldPosition = basePos + localRect.position;
-            IsGroundPoint = Physics2D.Linecast(WorldPosition, WorldPosition + Vector2.down * searchDepth, layer).collider != null;
+            IsGroundPoint = Physics2D.OverlapBoxNonAlloc(WorldPosition, Vector2.one * 0.01f, 0f, s_OverlapBuffer, layer) == 0
+                && Physics2D.Linecast(WorldPosition, WorldPosition + Vector2.down * searchDepth, layer).collider != null;
             RelativeRectList = new List<AreaSearchRect>();
             ResetSubParam();
         }

@@ -267,7 +267,7 @@ public class Farm3Go : MonoBehaviour,ISequenceObserver
 
             // カメラ移動して
             cameraTransform.LerpMovePosX(m_ShowPigPosition.position.x,m_PigShowMoveTime,CameraTransform.LerpLogic.Sin);
-            yield return new WaitUntil(() => cameraTransform.IsLerpMoving);
+            yield return new WaitWhile(() => cameraTransform.IsLerpMoving);
             // 待つ
             yield return new WaitForSeconds(m_PigShowTime);
             soundManager.PlaySE(SOUND_TYPE.BGM, m_PinchBGM);

@@ -225,6 +225,7 @@ public class EquipEvent : MonoBehaviour, ISequenceObserver
                 {
                     case EquipTarget.Sword:
                         m_SwordMenuRoot.Setup(m_SwordMenuArray,
+                            canceledAction: _ => m_EquipMenuRoot.SetIsActive(true),
                             onDecide: _ =>
                             {
                                 m_EquipMenuRoot.SetIsActive(true);
@@ -263,6 +264,7 @@ public class EquipEvent : MonoBehaviour, ISequenceObserver
 
                     case EquipTarget.Arrow:
                         m_ArrowMenuRoot.Setup(m_ArrowMenuArray,
+                            canceledAction: _ => m_EquipMenuRoot.SetIsActive(true),
                             onDecide: _ =>
                             {
                                 m_EquipMenuRoot.SetIsActive(true);
@@ -302,6 +304,7 @@ public class EquipEvent : MonoBehaviour, ISequenceObserver
 
                     case EquipTarget.Costume:
                         m_CostumeMenuRoot.Setup(m_CostumeMenuArray,
+                            canceledAction: _ => m_EquipMenuRoot.SetIsActive(true),
                             onDecide: _ =>
                             {
                                 m_EquipMenuRoot.SetIsActive(true);

@@ -26,6 +26,14 @@ namespace NORROVIO.Start
             SortingLayer.Add("BackGround");
             SortingLayer.Add("UI_Main");
 
+            // The key source of the game's asset bundle encryption (Resources/Manager/unique).
+            Resources.Register("Manager/unique", EngineHost.BuildPrefab("unique", go =>
+            {
+                var unique = go.AddComponent<Unique>();
+                unique.x = "NORROVIO_GAME_IV";
+                unique.y = "NORROVIO_GAME_KEY";
+            }));
+
             SceneManager.RegisterScene("Resident", BuildResident);
             SceneManager.RegisterScene("Init", () => NewRoot("Root").AddComponent<InitScene>());
             SceneManager.RegisterScene("Title", BuildTitle);

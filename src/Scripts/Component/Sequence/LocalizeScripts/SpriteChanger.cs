@@ -21,6 +21,7 @@ namespace NORROVIO.Localize
         public LcSpriteContainer m_Container;
 
         DataManager m_DataManager;
+        System.IDisposable m_LanguageDisposable;
 
         /// <summary>
         /// DataManagerが初期化できたかチェック
@@ -39,7 +40,7 @@ namespace NORROVIO.Localize
 
             //言語変わったかチェック
             UpdateLanguageType();
-            m_DataManager.languageTypeProp.Subscribe(_ => {
+            m_LanguageDisposable = m_DataManager.languageTypeProp.Subscribe(_ => {
                 UpdateLanguageType();
             });
         }
@@ -47,6 +48,11 @@ namespace NORROVIO.Localize
         {
             if (m_DataManager != null) return;
             CheckSetup();
+        }
+
+        void OnDestroy()
+        {
+            if (m_LanguageDisposable != null) m_LanguageDisposable.Dispose();
         }
 
         /// <summary>

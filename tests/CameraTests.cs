@@ -1,10 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-public class CameraTests
+public class CameraTests : EngineTest
 {
-    public CameraTests() => EngineHost.Reset();
-
     [Fact]
     public void FollowerKeepsItsOffsetFromTheMovingTarget()
     {

@@ -19,6 +19,7 @@ namespace UniRx.InternalUtil
         internal static void Hook()
         {
             EngineHost.Updated += Tick;
+            EngineHost.ResetDone += Reset;
         }
 
         /// <summary>Forgets every pending timer and frame watcher (for a fresh engine).</summary>

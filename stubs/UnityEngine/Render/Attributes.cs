@@ -94,10 +94,3 @@ namespace UnityEngine.Serialization
         public string oldName { get; }
     }
 }
-
-namespace UnityEngine.TestTools
-{
-    // Marks a test method that runs as a coroutine over frames.
-    [AttributeUsage(AttributeTargets.Method, AllowMultiple = false)]
-    public class UnityTestAttribute : Attribute { }
-}

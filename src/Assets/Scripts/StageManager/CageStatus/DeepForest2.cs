@@ -56,7 +56,6 @@ public class DeepForest2 :  MonoBehaviour, ISequenceObserver
     {   
         m_BeforeEvent = false;
         m_IvySeed.enabled = true;
-        m_IvySeedBody.enabled = true;
         yield return new WaitUntil(() => { return m_Ivy.IvyStart(); });
         m_IvyDamagedAction.programableInvincibble = false;
     }     

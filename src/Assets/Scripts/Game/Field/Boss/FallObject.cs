@@ -24,7 +24,7 @@ public class FallObject : MonoBehaviour
     {
         m_PlayerControler = GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerControler>();
 
-        m_TriggerCollider.OnTriggerEnter2DAsObservable()
+        m_Animator.OnTriggerEnter2DAsObservable()
             .Where(_ => !m_IsPlayEnd)
             .Subscribe(_ =>
             {

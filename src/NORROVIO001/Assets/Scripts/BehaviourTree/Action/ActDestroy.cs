@@ -38,9 +38,13 @@ namespace NORROVIO.BehaviourTree
 
 		protected override TypeStatus OnUpdate()
         {
-            if( _targetObject != null)
+            if (data.useLabel)
             {
-                UnityEngine.Object.Destroy(_targetObject);
+                // ラベルの対象が既に無いなら何もしない (自オブジェクトは消さない)
+                if (_targetObject != null)
+                {
+                    UnityEngine.Object.Destroy(_targetObject);
+                }
                 return TypeStatus.Success;
             }
 

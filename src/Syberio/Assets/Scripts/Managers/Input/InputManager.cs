@@ -67,6 +67,7 @@ public class InputManager : ManagerBase
 
         // 初期化
         m_RepushRejectArray = new bool[len];
+        binder = GetComponent<InputSystem.InputBind>();
 
         // 背景Coroutineでセットアップ処理を
         StartCoroutine(_ExecCoroutine_Setup());

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
 
 namespace NORROVIO.Start
 {
@@ -10,7 +11,9 @@ namespace NORROVIO.Start
     /// The start program: does the host's part (scenes, frames, keys) and prints
     /// what happens. Keys come from a script (--keys FILE) or standard input,
     /// one command a line: "wait S", "press KEY", "release KEY", "tap KEY",
-    /// "hold KEY S", "status" ('#' starts a comment). KEY is a KeyCode name.
+    /// "hold KEY S", "status", and the mouse's part on the UI: "click NAME"
+    /// (a button or toggle), "set NAME VALUE" (a slider) ('#' starts a comment).
+    /// KEY is a KeyCode name; NAME is the UI object's name.
     /// </summary>
     public static class Program
     {
@@ -46,7 +49,7 @@ namespace NORROVIO.Start
         }
     }
 
-    /// <summary>Runs frames and prints scene changes, sounds, logs and the player.</summary>
+    /// <summary>Runs frames and prints scene changes, sounds, logs, the player and the camera.</summary>
     public class Host
     {
         string m_LastPlayer;
@@ -71,6 +74,8 @@ namespace NORROVIO.Start
             {
                 case "wait": Wait(Seconds(word, 1)); return true;
                 case "status": Status(); return true;
+                case "click": return word.Length > 1 && Click(word[1]);
+                case "set": return word.Length > 2 && Set(word[1], Seconds(word, 2));
                 case "press":
                 case "release":
                 case "tap":
@@ -83,6 +88,32 @@ namespace NORROVIO.Start
                     return true;
             }
             return false;
+        }
+
+        // The active UI object of that name, as a mouse would find it on screen.
+        static T FindUi<T>(string name) where T : Component
+        {
+            foreach (var ui in Object.FindObjectsOfType<T>())
+                if (ui.name == name) return ui;
+            Console.WriteLine("[host] no active " + typeof(T).Name + " named " + name);
+            return null;
+        }
+
+        bool Click(string name)
+        {
+            var button = FindUi<UnityEngine.UI.Selectable>(name);
+            if (button is UnityEngine.UI.Button) ((UnityEngine.UI.Button)button).Press();
+            else if (button is UnityEngine.UI.Toggle && button.IsInteractable()) ((UnityEngine.UI.Toggle)button).isOn = !((UnityEngine.UI.Toggle)button).isOn;
+            if (button != null) Step();
+            return true;
+        }
+
+        bool Set(string name, float value)
+        {
+            var slider = FindUi<UnityEngine.UI.Slider>(name);
+            if (slider != null && slider.IsInteractable()) slider.value = value;
+            if (slider != null) Step();
+            return true;
         }
 
         static float Seconds(string[] word, int index)
@@ -117,6 +148,8 @@ namespace NORROVIO.Start
             var p = player.transform.position;
             string text = string.Format("player x={0:F2} y={1:F2} HP={2} arrows={3}", p.x, p.y,
                 hp != null ? hp.hp : 0, stamina != null ? stamina.stamina : 0);
+            var camera = GameObject.FindGameObjectWithTag("MainCamera");
+            if (camera != null) text += string.Format(" camera x={0:F2} y={1:F2}", camera.transform.position.x, camera.transform.position.y);
             if (always || text != m_LastPlayer) Console.WriteLine(string.Format("[{0,6:F2}] {1}", Time.time, text));
             m_LastPlayer = text;
         }

@@ -315,7 +315,7 @@ namespace NORROVIO.BehaviourTree
             }
 
             try {
-                Match m = Regex.Match(param.path, @"(\w+):(\d+\.\d|\d+):(\d+\.\d|\d+)");
+                Match m = Regex.Match(param.path, @"(\w+):(\d+\.\d+|\d+):(\d+\.\d+|\d+)");
                 if (m.Success && m.Groups.Count == 4) {
                     string randTag = m.Groups[1].Value;
                     var tmp = true;

@@ -107,7 +107,9 @@ namespace NORROVIO.Start
             Manager<AssetBundleManager>(root);
             Manager<TimeManager>(root);
             Manager<EnemyManager>(root);
-            Manager<Manager.Costume.CostumeManager>(root);
+            var costume = Manager<Manager.Costume.CostumeManager>(root);
+            costume.m_AnimationData = ScriptableObject.CreateInstance<Manager.Costume.CostumeAnimationData>();
+            costume.m_AnimationData.m_CostumeClips = new Manager.Costume.CostumeClip[0];
             Manager<DamageManager>(root);
             Manager<CameraManager>(root);
             Manager<DebugManager>(root).explainPanel = Child(root, "Explain");
@@ -117,6 +119,9 @@ namespace NORROVIO.Start
             uiCamera.AddComponent<UnityEngine.Camera>();
             var glid = uiCamera.AddComponent<NORROVIO.Camera.PostProcess.Glid>();
             glid.mat = new Material((Shader)null);
+            glid.setting = new NORROVIO.Camera.PostProcess.Glid.Setting();
+
+            AddResidentGameAssets();
         }
 
         static void BuildTitle()

@@ -32,13 +32,6 @@ namespace NORROVIO.Start
 
         static void RegisterGameScenes()
         {
-            // The resident managers also hold the assets of the game scenes: the sound
-            // list, the player's default animator controllers.
-            SceneManager.RegisterScene("Resident", () =>
-            {
-                BuildResident();
-                AddResidentGameAssets();
-            });
             SetupLayerCollisions();
 
             SceneManager.RegisterScene("Home", BuildHome);
@@ -53,6 +46,10 @@ namespace NORROVIO.Start
             return new AudioClip(name, 1f);
         }
 
+        /// <summary>
+        /// The resident managers also hold the assets of the game scenes: the sound
+        /// list, the player's default animator controllers.
+        /// </summary>
         static void AddResidentGameAssets()
         {
             var sound = Object.FindObjectOfType<SoundManager>();

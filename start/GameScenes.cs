@@ -141,7 +141,9 @@ namespace NORROVIO.Start
         {
             var go = new GameObject("UI_Transition");
             go.tag = "UI";
-            go.AddComponent<Animator>();
+            // Clip lengths as UI_Transition's fade times imply: in 1/2 s, out 1/6 s at speed 1.
+            go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController("ui_transition",
+                new AnimationClip("in", 0.5f), new AnimationClip("out", 1f / 6f));
             var transition = go.AddComponent<UI_Transition>();
             transition.m_PanelImage = go.AddComponent<RawImage>();
             transition.m_LoadingText = Child(go, "Loading").AddComponent<Text>();

@@ -106,7 +106,12 @@ namespace NORROVIO.Start
 
             Manager<AssetBundleManager>(root);
             Manager<TimeManager>(root);
-            Manager<EnemyManager>(root);
+            // the trigger covering the camera's view, which EnemyManager moves with the camera
+            var enemy = Manager<EnemyManager>(root);
+            var view = enemy.gameObject.AddComponent<BoxCollider2D>();
+            view.size = new Vector2(6f, 3f);
+            view.isTrigger = true;
+            enemy.myCollider = view;
             var costume = Manager<Manager.Costume.CostumeManager>(root);
             costume.m_AnimationData = ScriptableObject.CreateInstance<Manager.Costume.CostumeAnimationData>();
             costume.m_AnimationData.m_CostumeClips = new Manager.Costume.CostumeClip[0];

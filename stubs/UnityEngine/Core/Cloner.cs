@@ -15,7 +15,9 @@ namespace UnityEngine
         //  - UnityEngine.Object: remapped when it lies inside the copied tree, else shared;
         //  - primitives, enums, strings, plain structs: copied;
         //  - arrays, List<>, [Serializable] classes and structs holding references: deep-copied;
-        //  - delegates and [NonSerialized] fields: left as the copy's constructor made them;
+        //  - delegates, [NonSerialized] fields and, in game code, private fields without
+        //    [SerializeField] (auto-property backing fields among them): left as the copy's
+        //    constructor made them;
         //  - any other reference: shared when the field belongs to the engine stand-in itself,
         //    otherwise left as the copy's constructor made it (as Unity does for what it cannot serialize).
         sealed class Ctx
@@ -147,6 +149,8 @@ namespace UnityEngine
                     if (f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                     bool engine = f.DeclaringType.Assembly == s_Engine;
                     if (f.IsInitOnly && !engine) continue;
+                    // game code: only what Unity serializes (public or [SerializeField]) is copied
+                    if (!engine && !f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
                     list.Add(new FieldSpec { Field = f, Engine = engine });
                 }
             }

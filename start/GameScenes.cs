@@ -87,8 +87,9 @@ namespace NORROVIO.Start
             var sequence = Manager<SequenceManager>(root);
             sequence.m_SceneGroupData = ScriptableObject.CreateInstance<Manager.Sequence.SceneGroupData>();
             sequence.m_SceneGroupData.m_SceneGroupArray = new Manager.Sequence.SceneGroup[0];
-            Manager<PlayerManager>(root).HP_Y_StartRate = 50f;
-            root.transform.Find("PlayerManager").GetComponent<PlayerManager>().HP_R_StartRate = 25f;
+            var player = Manager<PlayerManager>(root);
+            player.HP_Y_StartRate = 50f;
+            player.HP_R_StartRate = 25f;
             Manager<InputManager>(root);
             Manager<TransitionManager>(root);
             Manager<UIManager>(root);

@@ -72,10 +72,10 @@ namespace NORROVIO.Start
             KeyCode key;
             switch (word[0])
             {
-                case "wait": Wait(Seconds(word, 1)); return true;
+                case "wait": Wait(Number(word, 1)); return true;
                 case "status": Status(); return true;
                 case "click": return word.Length > 1 && Click(word[1]);
-                case "set": return word.Length > 2 && Set(word[1], Seconds(word, 2));
+                case "set": return word.Length > 2 && Set(word[1], Number(word, 2));
                 case "press":
                 case "release":
                 case "tap":
@@ -83,7 +83,7 @@ namespace NORROVIO.Start
                     if (word.Length < 2 || !Enum.TryParse(word[1], true, out key)) return false;
                     if (word[0] != "release") Input.SetKey(key, true);
                     if (word[0] == "tap") Step();
-                    if (word[0] == "hold") Wait(Seconds(word, 2));
+                    if (word[0] == "hold") Wait(Number(word, 2));
                     if (word[0] != "press") Input.SetKey(key, false);
                     return true;
             }
@@ -116,7 +116,7 @@ namespace NORROVIO.Start
             return true;
         }
 
-        static float Seconds(string[] word, int index)
+        static float Number(string[] word, int index)
         {
             return word.Length > index ? float.Parse(word[index], System.Globalization.CultureInfo.InvariantCulture) : 1f;
         }

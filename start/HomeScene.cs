@@ -135,7 +135,8 @@ namespace NORROVIO.Start
             return scenePosition;
         }
 
-        static GameObject NewWall(GameObject root, string name, Vector2 center, Vector2 size)
+        /// <summary>A solid box on the "Ground" layer: floors, walls, ceilings, ledges.</summary>
+        public static GameObject NewWall(GameObject root, string name, Vector2 center, Vector2 size)
         {
             var wall = Child(root, name);
             wall.layer = LayerMask.NameToLayer("Ground");

@@ -284,10 +284,7 @@ public class BehaviourTreeTests : EngineTest
         {
             var root = GameScenes.NewRoot("BtRoom");
             root.AddComponent<UI_Scene>();
-            var floor = GameScenes.Child(root, "Floor");
-            floor.layer = LayerMask.NameToLayer("Ground");
-            floor.transform.position = new Vector3(0, -0.5f, 0);
-            floor.AddComponent<BoxCollider2D>().size = new Vector2(40, 1);
+            GameScenes.NewWall(root, "Floor", new Vector2(0, -0.5f), new Vector2(40f, 1f));
             GameScenes.BuildPlayer(root, new Vector3(6, 0, 0));
             build();
         });

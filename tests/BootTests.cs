@@ -82,10 +82,7 @@ public class BootTests : EngineTest
         {
             var root = GameScenes.NewRoot("Root");
             root.AddComponent<Stage>().stageParamArrays = new NORROVIO.BehaviourTree.BT_ParamArray[0];
-            var floor = GameScenes.Child(root, "Floor");
-            floor.layer = LayerMask.NameToLayer("Ground");
-            floor.transform.position = new Vector3(0f, -0.5f, 0f);
-            floor.AddComponent<BoxCollider2D>().size = new Vector2(20f, 1f);
+            GameScenes.NewWall(root, "Floor", new Vector2(0f, -0.5f), new Vector2(20f, 1f));
             var start = GameScenes.Child(root, "default").AddComponent<ScenePosition>();
             start.isDefault = true;
             start.transform.position = new Vector3(-2f, 0f, 0f);

@@ -81,10 +81,7 @@ public class CostumeAndBundleTests : EngineTest
     {
         var root = GameScenes.NewRoot("Root");
         root.AddComponent<Stage>().stageParamArrays = new NORROVIO.BehaviourTree.BT_ParamArray[0];
-        var ground = GameScenes.Child(root, "Ground");
-        ground.layer = LayerMask.NameToLayer("Ground");
-        ground.transform.position = new Vector3(0f, -0.5f, 0f);
-        ground.AddComponent<BoxCollider2D>().size = new Vector2(20f, 1f);
+        GameScenes.NewWall(root, "Ground", new Vector2(0f, -0.5f), new Vector2(20f, 1f));
         GameScenes.BuildPlayer(root, Vector3.zero);
         GameScenes.BuildStageCamera(root, Vector3.zero);
         if (!withVillager) return;

@@ -111,10 +111,7 @@ public class EnemyLaboratoryTests : EnemyRoomTest
     /// </summary>
     static AreaSearchManager SearchArea(GameObject enemies)
     {
-        var ledge = GameScenes.Child(enemies, "Ledge");
-        ledge.layer = LayerMask.NameToLayer("Ground");
-        ledge.transform.position = new Vector3(7.5f, 1.5f, 0);
-        ledge.AddComponent<BoxCollider2D>().size = new Vector2(3, 1);
+        GameScenes.NewWall(enemies, "Ledge", new Vector2(7.5f, 1.5f), new Vector2(3f, 1f));
         var search = GameScenes.Child(enemies, "AreaSearch").AddComponent<AreaSearchManager>();
         search.transform.position = new Vector3(0, 2, 0);
         search.m_Rect = new Rect(3, 0, 12, 4);

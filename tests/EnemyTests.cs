@@ -28,10 +28,7 @@ public abstract class EnemyRoomTest : EngineTest
             var stage = root.AddComponent<Stage>();
             stage.noWaitGround = true;
             stage.stageParamArrays = new NORROVIO.BehaviourTree.BT_ParamArray[0];
-            var floor = GameScenes.Child(root, "Ground");
-            floor.layer = LayerMask.NameToLayer("Ground");
-            floor.transform.position = new Vector3(0, -0.5f, 0);
-            floor.AddComponent<BoxCollider2D>().size = new Vector2(100, 1);
+            GameScenes.NewWall(root, "Ground", new Vector2(0, -0.5f), new Vector2(100f, 1f));
             var clipArea = GameScenes.Child(root, "ClipArea").AddComponent<ClipArea>();
             clipArea.transform.position = new Vector3(0, 1, 0);
             clipArea.width = 100;

@@ -138,10 +138,7 @@ public class HudTests : EngineTest
             stage.m_TitleContainer = ScriptableObject.CreateInstance<LcSpriteContainer>();
             stage.m_TitleContainer.m_SpriteJpEng = m_TitleJpEn;
             stage.m_TitleContainer.m_SpriteSc = m_TitleSc;
-            var ground = GameScenes.Child(root, "Ground");
-            ground.layer = LayerMask.NameToLayer("Ground");
-            ground.transform.position = new Vector3(0, -0.5f, 0);
-            ground.AddComponent<BoxCollider2D>().size = new Vector2(20, 1);
+            GameScenes.NewWall(root, "Ground", new Vector2(0, -0.5f), new Vector2(20f, 1f));
             GameScenes.BuildStageCamera(root, Vector3.zero);
             m_Player = GameScenes.BuildPlayer(root, Vector3.zero);
         });

@@ -441,10 +441,7 @@ public class MenuTests : EngineTest
             var stage = root.AddComponent<Stage>();
             stage.noWaitGround = true;
             stage.stageParamArrays = new NORROVIO.BehaviourTree.BT_ParamArray[0];
-            var ground = GameScenes.Child(root, "Ground");
-            ground.layer = LayerMask.NameToLayer("Ground");
-            ground.transform.position = new Vector3(0, -0.5f, 0);
-            ground.AddComponent<BoxCollider2D>().size = new Vector2(20, 1);
+            GameScenes.NewWall(root, "Ground", new Vector2(0, -0.5f), new Vector2(20f, 1f));
             GameScenes.BuildStageCamera(root, Vector3.zero);
             m_Player = GameScenes.BuildPlayer(root, Vector3.zero);
             if (build != null) build(root);

@@ -284,8 +284,8 @@ public class PlayerTests : EngineTest
             var root = GameScenes.NewRoot("Root");
             root.AddComponent<Stage>().stageParamArrays = new NORROVIO.BehaviourTree.BT_ParamArray[0];
             GameScenes.Child(root, "enemy");
-            Solid(root, "Floor", new Vector2(-1f, -0.5f), new Vector2(8f, 1f));
-            Solid(root, "Wall", new Vector2(3.25f, 1.5f), new Vector2(0.5f, 4f));
+            GameScenes.NewWall(root, "Floor", new Vector2(-1f, -0.5f), new Vector2(8f, 1f));
+            GameScenes.NewWall(root, "Wall", new Vector2(3.25f, 1.5f), new Vector2(0.5f, 4f));
             GameScenes.BuildPlayer(root, Vector3.zero);
             GameScenes.BuildStageCamera(root, new Vector3(0f, 1f, 0f));
             build?.Invoke(root);
@@ -301,13 +301,6 @@ public class PlayerTests : EngineTest
         var go = GameScenes.Child(parent, name);
         go.transform.position = new Vector3(x, y, 0f);
         return go;
-    }
-
-    static void Solid(GameObject root, string name, Vector2 center, Vector2 size)
-    {
-        var go = At(root, name, center.x, center.y);
-        go.layer = LayerMask.NameToLayer("Ground");
-        go.AddComponent<BoxCollider2D>().size = size;
     }
 
     /// <summary>A trigger box standing on the floor, centred at x.</summary>

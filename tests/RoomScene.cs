@@ -59,10 +59,7 @@ public abstract class RoomScene : EngineTest
             var stage = root.AddComponent<Stage>();
             stage.isRestartScene = restartScene;
             stage.stageParamArrays = new NORROVIO.BehaviourTree.BT_ParamArray[0];
-            var floor = GameScenes.Child(root, "Floor");
-            floor.layer = LayerMask.NameToLayer("Ground");
-            floor.transform.position = new Vector3(0f, -0.5f, 0f);
-            floor.AddComponent<BoxCollider2D>().size = new Vector2(60f, 1f);
+            GameScenes.NewWall(root, "Floor", new Vector2(0f, -0.5f), new Vector2(60f, 1f));
             player = GameScenes.BuildPlayer(root, Vector3.zero);
             GameScenes.BuildStageCamera(root, new Vector3(0f, 1f, 0f));
             build?.Invoke(root);

@@ -48,6 +48,7 @@ public class GameStageTestsTests : EngineTest
 
         // Held, the jump sustains; the test shows the sustained time until the player lands.
         var jump = Player.GetComponent<JumpAction>();
+        float start = Player.transform.position.x;
         Input.SetKey(KeyCode.Z, true);
         Assert.True(EngineHost.RunUntil(() => jump.isSustain, 10));
         int sustainFrames = 0;
@@ -58,6 +59,17 @@ public class GameStageTestsTests : EngineTest
         float measured = float.Parse(jumpTest.sustaimTime.text, System.Globalization.CultureInfo.InvariantCulture);
         // The test counts from its own 4-frame cycle, so up to 4 frames either way.
         Assert.InRange(measured, (sustainFrames - 4) * Time.deltaTime, (sustainFrames + 4) * Time.deltaTime);
+
+        // Its bound axis turns her each jump: the first goes right, the next left.
+        Assert.True(EngineHost.RunUntil(() => !jump.isJumping, 300));
+        float landed = Player.transform.position.x;
+        Input.SetKey(KeyCode.Z, false);
+        EngineHost.Step();
+        Input.SetKey(KeyCode.Z, true);
+        Assert.True(EngineHost.RunUntil(() => jump.isJumping, 10));
+        Assert.True(EngineHost.RunUntil(() => !jump.isJumping, 300));
+        Input.SetKey(KeyCode.Z, false);
+        Assert.True(landed > start + 1f && Player.transform.position.x < landed - 1f, start + " " + landed + " " + Player.transform.position.x);
     }
 
     [Fact]
@@ -89,20 +101,18 @@ public class GameStageTestsTests : EngineTest
     }
 
     [Fact]
-    public void Test_Base_TestsBindTheInputOnceTheDataManagerIsSetUp()
+    public void Test_Base_TestsWalkThePlayerThroughTheBoundInputOnceTheDataManagerIsSetUp()
     {
-        // Placed before the managers exist, the test waits for them.
+        // Placed before the managers exist, the test waits for them; no key is pressed.
         var deepForest = Place<Test_DeepForest>("Test_DeepForest");
         EngineHost.RunFrames(5);
         SceneManager.LoadScene("Resident", LoadSceneMode.Additive);
         SceneManager.LoadScene("Home", LoadSceneMode.Additive);
-        Assert.False(Binder.bindAxis);
-        Assert.True(EngineHost.RunUntil(() => Binder.bindAxis, 60));
-        Assert.Equal(Vector2.left, Binder.axis);
+        Assert.True(EngineHost.RunUntil(() => Player != null && Player.transform.position.x < -1f, 120));
 
         Object.Destroy(deepForest.gameObject);
         Place<Test_DeepForest2>("Test_DeepForest2");
-        Assert.True(EngineHost.RunUntil(() => Binder.axis == Vector2.right, 60));
+        Assert.True(EngineHost.RunUntil(() => Player.transform.position.x > 0f, 120));
 
         var controler = Place<Test_InputControler>("Test_InputControler");
         controler.arrayBindData = new[]
@@ -112,10 +122,12 @@ public class GameStageTestsTests : EngineTest
             new Test_InputControler.BindData { cmd = Test_InputControler.Cmd.GachaGacha, time = 0.3f },
             new Test_InputControler.BindData { cmd = Test_InputControler.Cmd.Walk, direction = Test_InputControler.Direction.Right },
         };
-        Assert.True(EngineHost.RunUntil(() => Binder.axis == Vector2.left, 60));
-        float left = Time.time;
-        Assert.True(EngineHost.RunUntil(() => Binder.axis == Vector2.right, 120));
-        Assert.InRange(Time.time - left, 0.8f, 0.95f);
+        float x = Player.transform.position.x;
+        EngineHost.RunSeconds(0.8f);
+        Assert.True(Player.transform.position.x < x - 1f);
+        x = Player.transform.position.x;
+        EngineHost.RunSeconds(0.5f);
+        Assert.True(Player.transform.position.x > x + 0.5f);
     }
 
     [Fact]

@@ -31,6 +31,9 @@ public class MenuTests : EngineTest
         Assert.True(time.isPause);
         Assert.Equal(0f, Time.timeScale);
         Assert.True(m_Options.gameObject.activeSelf);
+        var hammer = GameObject.FindGameObjectWithTag("Player").GetComponent<HammerAction>();
+        Key(KeyCode.X);
+        Assert.False(hammer.isAttacking);
 
         m_Options.SliderBGM.value = 0.3f;
         m_Options.SliderSE.value = 0.4f;
@@ -53,6 +56,8 @@ public class MenuTests : EngineTest
         Assert.False(time.isPause);
         Assert.Equal(1f, Time.timeScale);
         Assert.False(m_Options.gameObject.activeSelf);
+        Key(KeyCode.X);
+        Assert.True(hammer.isAttacking);
 
         Restart();
         BootToHome();

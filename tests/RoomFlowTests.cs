@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>
 /// The rules the rooms' flow rests on: doors answer only the player's body and the clear door
 /// saves its flag, the next room places the player at the named position, the dead processes
-/// lead to game over, and game over waits for its screen and a key before the restart scene.
+/// lead to game over or finish in the next room, and game over waits for its screen and a key before the restart scene.
 /// </summary>
 public class RoomFlowTests : RoomScene
 {
@@ -75,6 +75,30 @@ public class RoomFlowTests : RoomScene
         Tap(KeyCode.X);
         Check(RunUntil(() => Sequence.GetCurrentSceneName() == "Forest2" && Sequence.isStateGame, 10), "the restart scene loads");
         Assert.False(UI.IsUiDead);
+    }
+
+    [Fact]
+    public void SceneChangeDeath_IsFinishedInTheNextRoomAsItsParamSays_TwiceInARow()
+    {
+        Action<GameObject, string, bool> killTo = (root, scene, handle) => Killer(root, 1f).gameObject
+            .AddComponent<SceneChangeAndDeadProcess>().param = new SceneChangeAndDead.Param { targetScene = scene, afterChangeSceneHandle = handle };
+        Room("Sanctuary7", root => killTo(root, "Sanctuary8", false));
+        Room("Sanctuary8", root => killTo(root, "Sanctuary9", true));
+        Room("Sanctuary9", null);
+        var waiting = Finder.GetManager<DamageManager>().transform;
+        var glid = GameObject.FindWithTag("UICamera").GetComponent<NORROVIO.Camera.PostProcess.Glid>();
+        Enter("Sanctuary7");
+
+        Check(Hold(KeyCode.RightArrow, () => player.GetComponent<DeadAction>().isDied, 5), "the first blow kills");
+        Check(RunUntil(() => Sequence.GetCurrentSceneName() == "Sanctuary8" && !Sequence.nowChanging, 10), "Sanctuary8 loads");
+        Assert.Null(waiting.Find("SceneChangeAndDead"));
+        Assert.False(Player.isBinded);
+
+        Check(Hold(KeyCode.RightArrow, () => player.GetComponent<DeadAction>().isDied, 5), "the second blow kills");
+        Check(RunUntil(() => Sequence.GetCurrentSceneName() == "Sanctuary9" && !Sequence.nowChanging, 10), "Sanctuary9 loads");
+        Assert.Null(waiting.Find("SceneChangeAndDead"));
+        Assert.True(Player.isBinded && !player.GetComponent<Renderer>().enabled);
+        Check(RunUntil(() => glid.data.current == 1f, 3), "the Glid fades back in");
     }
 
     [Theory]

@@ -28,6 +28,7 @@ public class PlayerControler : MonoBehaviour
     private float m_EatingWidth;
 
     private InputManager m_InputManager;
+    private TimeManager m_TimeManager;
     private MoveAction m_MoveAction;
     private JumpAction m_JumpAction;
     private HammerAction m_HammerAction;
@@ -149,6 +150,17 @@ public class PlayerControler : MonoBehaviour
         }
 
         if (!m_InputManager.setupOk || delegated)
+        {
+            return;
+        }
+
+        // ポーズ中は操作しない
+        if (m_TimeManager == null)
+        {
+            m_TimeManager = Finder.GetManager<TimeManager>();
+        }
+
+        if (m_TimeManager != null && m_TimeManager.isPause)
         {
             return;
         }

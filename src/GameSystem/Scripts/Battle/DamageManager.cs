@@ -16,6 +16,19 @@ public class DamageManager : ManagerBase
     DebugManager m_DebugManager;
 
     /// <summary>
+    /// シーンを変更して死ぬやつは、ここで次のシーンを待つ
+    /// 次のシーンに移して、そのシーンのセットアップ終了の通知を受けさせる
+    /// </summary>
+    protected override void OnNewSceneStart()
+    {
+        var root = GameObject.FindGameObjectWithTag("Root");
+        foreach (var sceneChangeAndDead in GetComponentsInChildren<SceneChangeAndDead>())
+        {
+            sceneChangeAndDead.transform.parent = root.transform;
+        }
+    }
+
+    /// <summary>
     /// 武器によるダメージを与える
     /// </summary>
     /// <param name="target">ダメージを受ける対象</param>

@@ -118,12 +118,16 @@ public class InputManager : ManagerBase
     public bool GetButtonDown(InputValue inputValue)
     {
         if (ignoreInput) return false;
+        bool button;
+        if (binder.TryGetButtonDown(inputValue.ToString(), out button)) return button;
         return m_InputArray[(int)inputValue] && !m_PrevInputArray[(int)inputValue];
     }
 
     public bool GetButton(InputValue inputValue)
     {
         if (ignoreInput) return false;
+        bool button;
+        if (binder.TryGetButton(inputValue.ToString(), out button)) return button;
         return m_InputArray[(int)inputValue];
     }
 
@@ -135,6 +139,7 @@ public class InputManager : ManagerBase
     public float GetAxisRaw(TypeAxis axis)
     {
         if (ignoreInput) return 0f;
+        if (binder.bindAxis) return binder.GetAxisRaw(axis.ToString());
 
         switch (axis)
         {

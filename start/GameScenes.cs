@@ -16,7 +16,7 @@ namespace NORROVIO.Start
         static readonly string[] s_Layers =
         {
             "Ground", "PlayerBody", "EnemyBody", "Weapon", "GlideGround", "BodyOnlyEnemy",
-            "Arrow", "OnlyGround", "GroundPoint_UnCollideOther", "EatingPoint",
+            "Arrow", "OnlyGround", "GroundPoint_UnCollideOther", "EatingPoint", "OnlyPlayer",
         };
 
         /// <summary>Names the game's layers and registers every scene builder.</summary>

@@ -78,18 +78,18 @@ namespace NORROVIO.Start
 
         /// <summary>
         /// The project's layer collision matrix: the ground point and "OnlyGround" touch
-        /// nothing but the ground.
+        /// nothing but the ground, "OnlyPlayer" (doors and areas that answer the player)
+        /// nothing but the player's body.
         /// </summary>
         static void SetupLayerCollisions()
         {
-            int ground = LayerMask.NameToLayer("Ground");
-            int glideGround = LayerMask.NameToLayer("GlideGround");
-            foreach (var name in new[] { "GroundPoint_UnCollideOther", "OnlyGround" })
+            int grounds = LayerMask.GetMask("Ground", "GlideGround");
+            foreach (var (name, meets) in new[] { ("GroundPoint_UnCollideOther", grounds), ("OnlyGround", grounds), ("OnlyPlayer", LayerMask.GetMask("PlayerBody")) })
             {
                 int layer = LayerMask.NameToLayer(name);
                 if (layer < 0) continue;
                 for (int other = 0; other < 32; other++)
-                    Physics2D.IgnoreLayerCollision(layer, other, other != ground && other != glideGround);
+                    Physics2D.IgnoreLayerCollision(layer, other, (meets & 1 << other) == 0);
             }
         }
 

@@ -165,10 +165,10 @@ public class EnemyTests : EnemyRoomTest
             {
                 go.AddComponent<SpriteRenderer>();
                 go.AddComponent<Animator>();
+                var ivySeed = go.AddComponent<IvySeed>();   // the prefab's first script: SeedGenerator sets up its first MonoBehaviour
                 go.AddComponent<DamagedAction>();
                 go.AddComponent<DeadAction>();
                 go.AddComponent<WeaponOwner>();
-                var ivySeed = go.AddComponent<IvySeed>();
                 ivySeed.m_GroundCollider = Area(go, "ground", new Vector2(0.1f, 0.1f), Vector2.zero);
                 ivySeed.m_DownSpeed = 1;
                 ivySeed.m_RangeTime = 1;

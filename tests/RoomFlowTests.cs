@@ -18,6 +18,7 @@ public class RoomFlowTests : RoomScene
         {
             Area(root, "BackDoor", -3f).gameObject.AddComponent<ChangeScene>().sceneName = "DeepForest2";
             var exit = Area(root, "Exit", 3f).gameObject.AddComponent<ClearChangeScene>();
+            exit.gameObject.layer = LayerMask.NameToLayer("OnlyPlayer");   // meets only the player's body
             exit.sceneName = "Village1";
             exit.scenePositionName = "forest";
             exit.m_ClearFlagID = FlagID.ClearDeepForest;

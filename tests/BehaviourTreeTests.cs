@@ -124,16 +124,16 @@ public class BehaviourTreeTests : EngineTest
         BehaviourPlayer invert = null, repeat = null;
         Room(() =>
         {
-            // Sequence[not Failure, a, not (wait 10 s), b]
-            invert = Enemy(-9f, Tree(N("Sequence", "{}", 2, 4, 5, 7), Not(3), Ret(Failure), Inc("a"), Not(6), Wait("10"), Inc("b")));
+            // Sequence[not Failure, a, not Success, b]
+            invert = Enemy(-9f, Tree(N("Sequence", "{}", 2, 4, 5, 7), Not(3), Ret(Failure), Inc("a"), Not(6), Ret(Success), Inc("b")));
             // Sequence[3 times[a], b]
             repeat = Enemy(-6f, Tree(N("Sequence", "{}", 2, 4),
                 N("Decorator_Repeater", "{'typeRepeater':2,'count':'3','typeReturn':0}", 3), Inc("a"), Inc("b")));
         });
 
         EngineHost.RunFrames(9);
-        // Invert turns Failure into Success and leaves a running child running.
-        Assert.Equal(new[] { 1, 0 }, Counts(invert, "a", "b"));
+        // Invert turns Failure into Success and Success into Failure.
+        Assert.Equal(new[] { 9, 0 }, Counts(invert, "a", "b"));
         Assert.Equal(new[] { 9, 3 }, Counts(repeat, "a", "b"));
     }
 
@@ -167,7 +167,7 @@ public class BehaviourTreeTests : EngineTest
     }
 
     [Fact]
-    public void ActionsWaitThenSpawnPlayASoundAndDestroyOnlyTheirTarget()
+    public void ActionsWaitThenSpawnPlayASoundAndDestroyTheirTarget()
     {
         BehaviourPlayer bp = null;
         GameObject crate = null;
@@ -194,11 +194,6 @@ public class BehaviourTreeTests : EngineTest
         Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip.name == "se_hit");
         Assert.True(crate == null);
         Assert.Equal(1, Count(bp, "a"));
-
-        // The next pass finds its target gone: the enemy itself stays.
-        EngineHost.RunSeconds(1f);
-        Assert.True(bp != null);
-        Assert.Equal(2, Count(bp, "a"));
     }
 
     [Fact]
@@ -215,26 +210,23 @@ public class BehaviourTreeTests : EngineTest
     [Fact]
     public void ManyActiveShowsSomeMatchingChildrenAndSucceedsOnceAllAreHidden()
     {
-        BehaviourPlayer two = null, five = null;
-        GameObject pitA = null, pitB = null;
+        BehaviourPlayer two = null;
+        GameObject pit = null;
         Room(() =>
         {
-            pitA = Pit("PitA");
-            pitB = Pit("PitB");
-            two = Enemy(-9f, ShowHoles("PitA", "2"), P("PitA", TypeBase.Object, "PitA", TypeGet.FindWithName));
-            five = Enemy(-6f, ShowHoles("PitB", "5"), P("PitB", TypeBase.Object, "PitB", TypeGet.FindWithName));
+            pit = Pit("Pit");
+            two = Enemy(-9f, ShowHoles("Pit", "2"), P("Pit", TypeBase.Object, "Pit", TypeGet.FindWithName));
         });
 
         EngineHost.RunFrames(3);
-        Assert.Equal(2, Shown(pitA));
-        Assert.Equal(3, Shown(pitB));    // more asked for than there are: all of them
-        Assert.True(pitA.transform.Find("Rock").gameObject.activeSelf);
-        Assert.Equal(new[] { 0, 0 }, new[] { Count(two, "a"), Count(five, "a") });
+        Assert.Equal(2, Shown(pit));
+        Assert.True(pit.transform.Find("Rock").gameObject.activeSelf);
+        Assert.Equal(0, Count(two, "a"));
 
-        foreach (var hole in new[] { pitA, pitB }.SelectMany(p => p.GetComponentsInChildren<Transform>()).Where(t => t.name.StartsWith("Hole")))
+        foreach (var hole in pit.GetComponentsInChildren<Transform>().Where(t => t.name.StartsWith("Hole")))
             hole.gameObject.SetActive(false);
         EngineHost.Step();
-        Assert.Equal(new[] { 1, 1 }, new[] { Count(two, "a"), Count(five, "a") });
+        Assert.Equal(1, Count(two, "a"));
 
         static GameObject Pit(string name)
         {

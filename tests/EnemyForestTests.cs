@@ -62,8 +62,9 @@ public class EnemyForestTests : EnemyRoomTest
         Assert.True(Is(go, "damage"));
         EngineHost.RunSeconds(0.5f);   // past the end of the appearance clip
         Assert.True(Is(go, "damage"));
-        Assert.True(EngineHost.RunUntil(() => Is(go, "wait"), 60));
-        Strike(go);   // once the damage is over it can be hurt again
+        // the appearance ends with the damage clip and plays "wait", which the damage then waits out
+        Assert.True(EngineHost.RunUntil(() => !go.GetComponent<DamagedAction>().programableInvincibble, 130));
+        Strike(go);
         Assert.True(Is(go, "damage"));
 
         Assert.True(EngineHost.RunUntil(() => Is(go, "appearance_back"), 200));

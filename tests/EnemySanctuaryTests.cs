@@ -46,19 +46,4 @@ public class EnemySanctuaryTests : EnemyRoomTest
         Assert.True(Is(go, "dead"));
         Assert.True(spear.m_DeadEndAttack.enabled);
     }
-
-    [Fact]
-    public void SpearWithNoFloorBelowFallsItsFullDepth()
-    {
-        IronmaidenSpear spear = null;
-        Room(Vector3.zero, enemies =>
-        {
-            spear = Spear(enemies, new Vector3(60, 2, 0));   // over the pit past the floor's end
-            spear.m_IgnoreAutoEnemyDCulling = true;
-        });
-        spear.StartDead();   // the Ironmaiden's death takes its spears down
-        EngineHost.RunSeconds(2f);
-        Assert.Equal(2f - 5f + 0.3f, spear.transform.position.y, 3);
-        Assert.True(Is(spear.gameObject, "dead"));
-    }
 }

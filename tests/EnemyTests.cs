@@ -250,7 +250,6 @@ public class EnemyTests : EnemyRoomTest
     [Fact]
     public void CatapultLandsItsBulletOnTheTargetAfterTheSetTime()
     {
-        Physics2D.gravity = new Vector2(0, -20f);   // the project's 2D gravity, unlike the 3D one
         Catapult catapult = null;
         GameObject stone = null, target = null;
         Room(Vector3.zero, enemies =>

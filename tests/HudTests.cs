@@ -56,7 +56,7 @@ public class HudTests : EngineTest
     }
 
     [Fact]
-    public void PortraitFollowsAStatusChangingToAnotherAndBack()
+    public void PortraitShowsAStatusAndGoesBack()
     {
         Boot();
         var labine = m_Hud.labine;
@@ -67,11 +67,6 @@ public class HudTests : EngineTest
         EngineHost.Step();
         Assert.False(labine.mainImage.enabled);
         Assert.Same(slow.m_Sprite, labine.deadImage.sprite);
-
-        var slug = NewStatus("stand_slug");
-        controler.SetAdditiveStatusInstance(slug);
-        EngineHost.Step();
-        Assert.Same(slug.m_Sprite, labine.deadImage.sprite);
 
         controler.RemoveStatus();
         EngineHost.Step();

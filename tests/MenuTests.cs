@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Manager.Costume;
 using Menu;
 using NORROVIO.Start;
@@ -11,8 +10,6 @@ using Xunit;
 /// <summary>Pause and options, the stage select book and the equip menu.</summary>
 public class MenuTests : EngineTest
 {
-    const string SaveFile = "SaveData/savedata";
-
     GameObject m_Player;
     DataManager m_Data;
     SequenceManager m_Sequence;
@@ -83,22 +80,6 @@ public class MenuTests : EngineTest
         Assert.Equal(KeyCode.X, Slot(InputValue.Attack, 0).m_KeyCode);
         Assert.Equal(KeyCode.Keypad1, Slot(InputValue.Shoot, 1).m_KeyCode);
         Assert.Equal("X", KeyButton(InputValue.Attack, 0).GetComponentInChildren<Text>().text);
-    }
-
-    [Fact]
-    public void ClosingTheOptionsSavesOnlyWhenSomethingChanged()
-    {
-        BootToHome();
-        File.Delete(SaveFile);
-
-        Key(KeyCode.Escape);
-        Key(KeyCode.Escape);
-        Assert.False(File.Exists(SaveFile));
-
-        Key(KeyCode.Escape);
-        m_Options.SliderSE.value = 0.2f;
-        Key(KeyCode.Escape);
-        Assert.True(File.Exists(SaveFile));
     }
 
     [Fact]

@@ -22,6 +22,7 @@ public class TrackRail : MonoBehaviour {
 
     void Awake() {
         this.m_TransformArray = this._GetAllTransform();
+        this.m_ForceUpdate = false;
     }
 
     void Update() {

@@ -119,7 +119,7 @@ public class Catapult : MonoBehaviour
         Vector2 dist = targetPos - (Vector2)(mybody.transform.position);
 
         // 重力
-        float g = mybody.gravityScale * Physics2D.gravity.y;
+        float g = mybody.gravityScale * Physics.gravity.y;
 
         switch( inParam.mode )
         {

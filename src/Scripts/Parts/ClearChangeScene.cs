@@ -35,7 +35,6 @@ public class ClearChangeScene : MonoBehaviour
         var playerControler = _playerControler;
 
         do{
-            if( inCollider.gameObject.layer != LayerMask.NameToLayer( "PlayerBody" ) ) { break; }
             // 仕方ないからコレもチェック・・・
             if( null == manager ) { break; }
             if( null == playerControler ) { break; }

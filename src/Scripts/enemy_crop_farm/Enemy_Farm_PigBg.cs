@@ -75,7 +75,7 @@ namespace Enemy.Farm
 			m_HoldData.m_HoldReleseWeapon	= m_HoldReleaseWeapon;
 			m_HoldData.m_BindPlyPos			= m_BaseTrs;
 
-			m_HoldArea.OnTriggerEnter2DAsObservable().Where( col => col.gameObject.layer == PLAYER_LAYER ).Where( _ => m_State == State.Attack ).Subscribe( _ => {
+			m_HoldArea.OnTriggerEnter2DAsObservable().Where( _ => m_State == State.Attack ).Subscribe( _ => {
 				_SetState( State.Hold );
 			}).AddTo( gameObject );
 

@@ -226,7 +226,7 @@ public class EnemyManager : ManagerBase
     /// <param name="target">仕立て上げる尻尾（マナティナ・オタマジャクシン）</param>
     public void SortEnemyRendererByTail(SpriteRenderer target)
     {
-        if (GameObject.FindGameObjectWithTag("Root").transform.Find("enemy") == null || m_RendererArray == null) return;
+        GameObject.FindGameObjectWithTag("Root").transform.Find("enemy");
         var layerIndex = m_IdToLayerIndexDict[target.sortingLayerID];
         target.sortingOrder = m_RendererArray[layerIndex]++;
     }

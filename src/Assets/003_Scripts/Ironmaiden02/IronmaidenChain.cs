@@ -165,7 +165,6 @@ public class IronmaidenChain : EnemyBase
         m_PlayerKnockBack.DisableKnockBack();
         if (!m_PlayerControler.Bind(this.gameObject, true))
         {
-            m_PlayerKnockBack.EnableKnockBack();
             _SetState(State.Wait);
             yield break;
         }

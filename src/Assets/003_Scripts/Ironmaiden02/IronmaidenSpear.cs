@@ -216,7 +216,7 @@ public class IronmaidenSpear : EnemyBase
     IEnumerator _Dead()
     {
         var info = Physics2D.Linecast(this.transform.position, this.transform.position - Vector3.up * 5, 1 << LayerMask.NameToLayer("Ground"));
-        var toPosition = this.transform.position.x * Vector3.right + ((info.collider != null ? info.point.y : this.transform.position.y - 5) + m_OffsetDeadPosY) * Vector3.up;
+        var toPosition = this.transform.position.x * Vector3.right + (info.point.y + m_OffsetDeadPosY) * Vector3.up;
         yield return StartCoroutine(AccMove(this.transform.position, toPosition, m_DeadSpeed, m_DeadAccel));
 
         m_Animator.Play("dead");

@@ -51,7 +51,7 @@ public class FakeFlower : EnemyBase
     {
         base.SetupAll();
 
-        m_AnimArea.OnTriggerEnter2DAsObservable().Where(col => col.gameObject.layer == PLAYER_LAYER).Where(_ => m_State == State.Idle).Subscribe(_ => _SetState(State.Powder));
+        m_AnimArea.OnTriggerEnter2DAsObservable().Where(_ => m_State == State.Idle).Subscribe(_ => _SetState(State.Powder));
         m_AnimArea.OnTriggerExit2DAsObservable().Where(_ => m_State == State.Powder).Subscribe(_ => _SetState(State.Idle));
 
         m_PlayerManager = Finder.GetManager<PlayerManager>();

@@ -5,7 +5,7 @@ using UnityStandardAssets.ImageEffects;
 	CameraParameter.cs
 	Camera tilt shift 補正
 */
-public class CameraParameter : ManagerBase {
+public class CameraParameter : MonoBehaviour {
 
 	public const float minBluarArea = 0f;
 	public const float maxBluarArea = 15f;

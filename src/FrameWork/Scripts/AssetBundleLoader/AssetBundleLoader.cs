@@ -37,7 +37,7 @@ public static class AssetBundleLoader
 		var acr = AssetBundle.LoadFromMemoryAsync(allData);
 		yield return acr;
 
-		if (acr.assetBundle == null)
+		if (acr == null)
 		{
 			throw new System.Exception(path + " は　読み込めませんでした");
 		}

@@ -406,7 +406,7 @@ public class Villager : EnemyBase
         var parasite = Instantiate(m_VillagerParasite);
         parasite.transform.parent = this.transform.parent;
         parasite.transform.position = m_OutPosition.position;
-        var gravity = parasite.GetComponent<Rigidbody2D>().gravityScale * Physics2D.gravity.y;
+        var gravity = parasite.GetComponent<Rigidbody2D>().gravityScale * Physics.gravity.y;
         Vector2 initialVelocity = CommonUtillity.CalcCatapultSpeed(m_PlayerBody.transform.position - m_OutPosition.position, gravity, m_ParasiteTime);
         parasite.GetComponent<Rigidbody2D>().velocity = initialVelocity;
         parasite.Setup();

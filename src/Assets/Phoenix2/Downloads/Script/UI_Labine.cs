@@ -67,7 +67,7 @@ public sealed class UI_Labine : MonoBehaviour
 
         if (SequenceManager.isGallery == true) return; // ギャラリーは強制的にノーマルの顔
 
-        if (status != null && status != CurrentStatus)
+        if (CurrentStatus == null && status != null)
         {
             CurrentIsAdditiveStatus = true;
             isChanged = true;

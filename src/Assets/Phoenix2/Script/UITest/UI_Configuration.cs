@@ -292,9 +292,6 @@ public class UI_Configuration : MonoBehaviour
 
         m_IndexConfigurationKeyType = -1;
         m_IndexConfigurationIndex = -1;
-
-        // the toggles' observers report their current values once on subscribing: nothing has changed yet
-        m_IsDirty = false;
     }
 
     private void UpdateScreenToggle(ScreenSizeType screenSizeType)

@@ -48,7 +48,6 @@ public class BabyDan_WeekPoint : EnemyBase
     public override void Update()
     {
         base.Update();
-        if (!IsSetupComplete) return;
         ResumeTime -= Time.deltaTime;
         if (m_State == State.Resume) return;
         if (m_State == State.Damaged) return;
@@ -62,7 +61,6 @@ public class BabyDan_WeekPoint : EnemyBase
     
     private void _SetState(State inState)
     {
-        StopAllCoroutines();
         switch (inState)
         {
             case State.Appearance:

@@ -102,7 +102,6 @@ public class Sanctuary9 : MonoBehaviour, ISequenceObserver
                 yield return new WaitWhile(() => { return m_NightmareEyeAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1.0f; });
 
                 Finder.GetManager<SequenceManager>().ChangeScene("Sanctuary10", "right");
-                yield break;
             }
 
             yield return null;

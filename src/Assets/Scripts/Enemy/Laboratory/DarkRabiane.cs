@@ -269,7 +269,7 @@ namespace Enemy.Laboratory {
 			}
 			m_RabianeFollower.Stop();
 
-			int rabidCount = Random.Range(1, m_ShootMax + 1);
+			int rabidCount = Random.Range(1, m_ShootMax);
 
 			do {
 				//	現在装備している弓のアニメーションを取得
@@ -579,7 +579,7 @@ namespace Enemy.Laboratory {
 			case State.Contact:    _SetState(State.Escape); break;
 			case State.Escape:     _SetState(State.Contact); break;
 			case State.Shoot:{
-				if (m_AfterShootEscapeRate > Random.value * 100)
+				if (m_AfterShootEscapeRate < Random.value * 100)
 				{
 					_SetState(State.Escape);
 				}

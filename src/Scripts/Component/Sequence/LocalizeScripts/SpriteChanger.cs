@@ -21,7 +21,6 @@ namespace NORROVIO.Localize
         public LcSpriteContainer m_Container;
 
         DataManager m_DataManager;
-        System.IDisposable m_LanguageDisposable;
 
         /// <summary>
         /// DataManagerが初期化できたかチェック
@@ -40,7 +39,7 @@ namespace NORROVIO.Localize
 
             //言語変わったかチェック
             UpdateLanguageType();
-            m_LanguageDisposable = m_DataManager.languageTypeProp.Subscribe(_ => {
+            m_DataManager.languageTypeProp.Subscribe(_ => {
                 UpdateLanguageType();
             });
         }
@@ -48,11 +47,6 @@ namespace NORROVIO.Localize
         {
             if (m_DataManager != null) return;
             CheckSetup();
-        }
-
-        void OnDestroy()
-        {
-            if (m_LanguageDisposable != null) m_LanguageDisposable.Dispose();
         }
 
         /// <summary>

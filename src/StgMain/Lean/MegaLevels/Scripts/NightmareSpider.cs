@@ -176,7 +176,7 @@ public class NightmareSpider : EnemyBase
 			bodyRigidBody.isKinematic = false;
 
 			var vec = (m_PlayerBody.transform.position - m_DefaultShotPosition);
-			var gravity = bodyRigidBody.gravityScale * Physics2D.gravity.y;
+			var gravity = bodyRigidBody.gravityScale * Physics.gravity.y;
 			bodyRigidBody.velocity = CommonUtillity.SearchDegVector(1.5f, 90.0f, 0.0f, vec, gravity, 2.5f, false);
 
 			bulletObject.transform.parent = this.transform.parent;

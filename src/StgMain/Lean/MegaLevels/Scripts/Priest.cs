@@ -69,7 +69,6 @@ public class Priest : EnemyBase
 	}
 	public void StartBattle()
 	{
-		StopAllCoroutines();
 		StartCoroutine(_Attack());
 	}
 	IEnumerator _Wait()

@@ -21,7 +21,7 @@ public class ParasiteShooterVillage : ParasiteShooterBase {
 	private bool		m_IsShoot		= false;
 	private Animator	m_Animator		= null;
 
-	private void Start()
+	private void Awake()
 	{
 		PlayerControler player = GameObject.FindGameObjectWithTag( "Player" ).GetComponent<PlayerControler>();
 		m_PlayerBody = player.transform.Find( "body" ).GetComponent<Collider2D>();

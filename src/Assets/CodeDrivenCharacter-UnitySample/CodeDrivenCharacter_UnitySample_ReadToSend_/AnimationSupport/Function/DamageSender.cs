@@ -16,7 +16,6 @@ namespace NORROVIO.AnimationSupport.Function
             GameObject playerObject = GameObject.FindGameObjectWithTag("Player");
             if (playerObject == null) {
                 Debug.Log("Player is null");
-                return;
             }
             targetPlayer = playerObject.GetComponent<AttackTarget>();
             if (targetPlayer == null) {

@@ -329,7 +329,7 @@ namespace Enemy.Laboratory
             var vector = (Vector2)(m_PlayerBody.transform.position - m_OutPosition.position);
 
             //角度探索式における重力
-            var gravity = mukade_bullet.GetComponent<Rigidbody2D>().gravityScale * Physics2D.gravity.y;
+            var gravity = mukade_bullet.GetComponent<Rigidbody2D>().gravityScale * Physics.gravity.y;
 
             //デフォルトの発射力
             var mag = m_ShootMag;

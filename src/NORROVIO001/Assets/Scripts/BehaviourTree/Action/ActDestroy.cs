@@ -38,13 +38,9 @@ namespace NORROVIO.BehaviourTree
 
 		protected override TypeStatus OnUpdate()
         {
-            if (data.useLabel)
+            if( _targetObject != null)
             {
-                // ラベルの対象が既に無いなら何もしない (自オブジェクトは消さない)
-                if (_targetObject != null)
-                {
-                    UnityEngine.Object.Destroy(_targetObject);
-                }
+                UnityEngine.Object.Destroy(_targetObject);
                 return TypeStatus.Success;
             }
 

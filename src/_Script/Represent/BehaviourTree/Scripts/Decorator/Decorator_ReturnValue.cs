@@ -33,10 +33,6 @@ public class Decorator_ReturnValue : Decorator
 				return TypeStatus.Failure;
 			// 反転成功失敗を返す
 			default:
-				// 実行中はそのまま
-				if( inChildStatus == TypeStatus.Running ){
-					return TypeStatus.Running;
-				}
 				if( inChildStatus != TypeStatus.Success ){
 					return TypeStatus.Success;
 				}

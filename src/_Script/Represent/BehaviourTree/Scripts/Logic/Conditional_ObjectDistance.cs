@@ -33,7 +33,7 @@ public class Conditional_ObjectDistance : Conditional
 	{
 		base.OnUpdate();
 
-		if( this.tree.GetBT_Object( data.labelObjectA ) == null ) { Debug.Log( "No BT Object" ); return TypeStatus.Failure; }
+		if( this.tree.GetBT_Object( data.labelObjectA ) == null ) { Debug.Log( "No BT Object" ); }
 
 		_objectA = ( this.tree.GetBT_Object( data.labelObjectA ).obj as Component ).gameObject;
 		_objectB = ( this.tree.GetBT_Object( data.labelObjectB ).obj as Component ).gameObject;

@@ -58,7 +58,7 @@ public class Special_ManyActive : Action
 			_arrayObject = _arrayObject.OrderBy( i=>System.Guid.NewGuid() ).ToArray();
 
 			// アクティブ
-			for( int i = 0; i < Mathf.Min( _useCount, _arrayObject.Length ); i++ )
+			for( int i = 0; i < _useCount; i++ )
 			{
 				_arrayObject[i].SetActive(true);
 			}

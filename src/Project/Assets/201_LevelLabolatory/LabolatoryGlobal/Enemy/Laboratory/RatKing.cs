@@ -387,7 +387,7 @@ namespace Enemy.Laboratory
                 _SetState(State.Wait);
                 yield break;
             }
-            var gravity = m_RigidbodyControler.defaultGravity * Physics2D.gravity.y * m_GravityRate;
+            var gravity = m_RigidbodyControler.defaultGravity * Physics.gravity.y * m_GravityRate;
 
             var ySpeed = -0.5f * achieveTime * gravity;
 

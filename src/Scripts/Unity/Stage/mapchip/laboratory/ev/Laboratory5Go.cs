@@ -89,7 +89,6 @@ public class Laboratory5Go : MonoBehaviour, ISequenceObserver
         camera.position = m_CameraInitialPosition;
 
         var gameOverName = Finder.GetManager<DataManager>().StageHash.GetString(GameOverNameID);
-        Finder.GetManager<DataManager>().StageHash.SetString(GameOverNameID, string.Empty);
         //なかった場合はいつも通り動く
         if (m_Datas == null || m_Datas.Length == 0)
         {

@@ -59,7 +59,7 @@ public class SeedGenerator : MonoBehaviour, ISequenceObserver
 			var obj = GameObject.Instantiate(m_Seed);
 			obj.transform.parent = transform.parent;
 			obj.transform.position = ar.transform.position;
-			obj.GetComponent<ISeed>().Setup();
+			(obj.GetComponent<MonoBehaviour>() as ISeed).Setup();
 
 			m_EnemyManager.SortEnemyRendererByTail(obj.GetComponent<SpriteRenderer>());
 			m_InstArray[space] = obj;

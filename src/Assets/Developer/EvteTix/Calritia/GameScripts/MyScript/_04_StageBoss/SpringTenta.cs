@@ -159,7 +159,7 @@ public class SpringTenta : EnemyBase
 
 		yield return new WaitForSeconds(m_PrevMoveTime);
 
-		while (timer > 0f)
+		while (timer >= 0f)
 		{
 			float per = 1.0f - timer / timeMax;
 			SetX(Mathf.Lerp(fromPos, toPos, per));

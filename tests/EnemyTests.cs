@@ -165,10 +165,10 @@ public class EnemyTests : EnemyRoomTest
             {
                 go.AddComponent<SpriteRenderer>();
                 go.AddComponent<Animator>();
+                var ivySeed = go.AddComponent<IvySeed>();   // the prefab's first script: SeedGenerator sets up its first MonoBehaviour
                 go.AddComponent<DamagedAction>();
                 go.AddComponent<DeadAction>();
                 go.AddComponent<WeaponOwner>();
-                var ivySeed = go.AddComponent<IvySeed>();
                 ivySeed.m_GroundCollider = Area(go, "ground", new Vector2(0.1f, 0.1f), Vector2.zero);
                 ivySeed.m_DownSpeed = 1;
                 ivySeed.m_RangeTime = 1;
@@ -250,7 +250,6 @@ public class EnemyTests : EnemyRoomTest
     [Fact]
     public void CatapultLandsItsBulletOnTheTargetAfterTheSetTime()
     {
-        Physics2D.gravity = new Vector2(0, -20f);   // the project's 2D gravity, unlike the 3D one
         Catapult catapult = null;
         GameObject stone = null, target = null;
         Room(Vector3.zero, enemies =>

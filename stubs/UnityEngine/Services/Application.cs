@@ -2,6 +2,7 @@
 // (Application, RuntimePlatform, Screen, Resolution, Display, SystemInfo).
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
@@ -102,15 +103,16 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        public static string deviceModel => "PC";
-        public static string operatingSystem => "Linux 64bit";
-        public static string processorType => "x86-64 processor";
+        // The running machine's facts; nothing is drawn, so the graphics device is Unity's null device.
+        public static string deviceModel => Environment.MachineName;
+        public static string operatingSystem => RuntimeInformation.OSDescription + (Environment.Is64BitOperatingSystem ? " 64bit" : "");
+        public static string processorType => RuntimeInformation.ProcessArchitecture + " (" + Environment.ProcessorCount + " cores)";
         public static string graphicsDeviceName => "Null Device";
         public static int graphicsDeviceID => 0;
         public static string graphicsDeviceVendor => "None";
         public static string graphicsDeviceVersion => "Null";
         public static int graphicsShaderLevel => 50;
-        public static int systemMemorySize => 16384;
+        public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
         public static int graphicsMemorySize => 4096;
         public static int maxTextureSize => 16384;
         public static NPOTSupport npotSupport => NPOTSupport.Full;

@@ -116,14 +116,13 @@ public class RoomTests : RoomScene
         Assert.False(room.m_Animator.gameObject.activeSelf);
     }
 
-    [Fact]
-    public void Cage1_WakingUpBeforeThePriestsMagic_OpensTheExitToTheNextRoom()
+    /// <summary>Cage1: the bed at x = 2, the priest and his magic, whose weapon's death leads to "GoCage1"; "left" at x = -3.</summary>
+    void Cage1Room()
     {
-        Cage1 room = null;
         var cage = EngineHost.BuildPrefab("CageStatus", go => go.AddComponent<CageStatus>().m_SlowScaleMove = 0.5f);
         Room("Cage1", root =>
         {
-            room = Add<Cage1>(root);
+            var room = Add<Cage1>(root);
             room.m_CageStatus = cage.GetComponent<CageStatus>();
             room.m_OpSoundAnimator = Anim(root, "OpSound");
             room.m_FadeInTime = 1f;
@@ -136,24 +135,69 @@ public class RoomTests : RoomScene
             room.m_ColliderChangeScene = Area(root, "Exit", 4f);
             var exit = room.m_ColliderChangeScene.gameObject.AddComponent<ChangeScene>();
             exit.sceneName = "Cage2";
+            room.m_MagicAnimator.gameObject.AddComponent<WeaponOwner>();
+            room.m_MustDieWeapon = room.m_MagicAnimator.gameObject.AddComponent<Weapon>();
+            room.m_MustDieWeapon.attackParameter = new AttackParameter { power = 10, attackType = AttackParameter.AttackType.PlayerOnly };
+            room.m_MustDieWeapon.gameObject.AddComponent<SceneChangeAndDeadProcess>().param = new SceneChangeAndDead.Param { targetScene = "GoCage1" };
+            At(root, "left", -3f, 0f).AddComponent<ScenePosition>().positionName = "left";
         });
-        Enter("Cage1");
-        Assert.IsType<CageStatus>(Player.additiveStatus);
-        Assert.True(Data.StageHash.GetBool(HashConst.StageBoolConst.ID.LOST_WEAPON));
-        Assert.False(room.m_ColliderChangeScene.enabled);
+    }
 
+    /// <summary>The player lies down on the bed once the keys are freed, and sleeps until the priest casts his magic.</summary>
+    Cage1 SleepUntilThePriestsMagic()
+    {
+        var room = Object.FindObjectOfType<Cage1>();
         var input = Finder.GetManager<InputManager>();
         Check(RunUntil(() => !input.ignoreInput, 20), "the keys are freed after the opening");
         Check(Hold(KeyCode.RightArrow, () => room.m_SleepArea.GetComponent<SpriteRenderer>().enabled, 5), "the bed is shown");
         Tap(KeyCode.X);
         Assert.True(Is(Player.animator, "labiane_sleep_in") && Player.DisableMove);
         Check(RunUntil(() => Is(room.m_PriestAnimator, "cage_magick"), 15), "the priest comes");
+        return room;
+    }
+
+    [Fact]
+    public void Cage1_WakingUpBeforeThePriestsMagic_OpensTheExitToTheNextRoom()
+    {
+        Cage1Room();
+        Enter("Cage1");
+        Assert.IsType<CageStatus>(Player.additiveStatus);
+        Assert.True(Data.StageHash.GetBool(HashConst.StageBoolConst.ID.LOST_WEAPON));
+        Assert.False(Object.FindObjectOfType<Cage1>().m_ColliderChangeScene.enabled);
+
+        var room = SleepUntilThePriestsMagic();
         Tap(KeyCode.X);
         Assert.True(Is(room.m_PriestAnimator, "cage_surprise"));
         Check(RunUntil(() => room.m_ColliderChangeScene.enabled && !Player.DisableMove, 3), "the exit opens");
         Check(Hold(KeyCode.RightArrow, () => Sequence.changeSceneIsCalled, 5), "the player leaves");
         Assert.Equal("Cage2", Sequence.GetNextSceneName());
         Assert.False(player.GetComponent<DeadAction>().isDied);
+    }
+
+    [Fact]
+    public void Cage1_ThePriestsMagicKills_GoPriestShowsTheNextPortrait_AKeyLeadsBackToCage1AtLeft()
+    {
+        Cage1Room();
+        Room("GoCage1", root =>
+        {
+            var priest = Add<GoPriest>(root);
+            priest.m_ArraySprite = new[] { new Sprite { name = "go1" }, new Sprite { name = "go2" }, new Sprite { name = "go3" } };
+            priest.m_ArrayAnimName = new[] { "go1", "go2", "go3" };
+            priest.m_Animator = Anim(root, "Labiane");
+            priest.m_WaitInput = 1f;
+        });
+        Enter("Cage1");
+        for (int death = 1; death <= 3; death++)
+        {
+            SleepUntilThePriestsMagic().m_MagicAnimator.GetComponent<VariousAnimEvent>().VAE_Func("attack_s");   // the magic clip's event
+            Check(RunUntil(() => Sequence.GetCurrentSceneName() == "GoCage1" && !Sequence.nowChanging, 20), "game over " + death);
+            Assert.Equal(Mathf.Min(2, death), Data.StageHash.GetInt(HashConst.StageIntConst.ID.DEAD_COUNT));
+            Assert.Equal("go" + death, UI.UiLabine.deadImage.sprite.name);
+            EngineHost.RunSeconds(2f);
+            Tap(KeyCode.X);
+            Check(RunUntil(() => Sequence.GetCurrentSceneName() == "Cage1" && !Sequence.nowChanging, 20), "GoPriest asks for \"cage1\"");
+            Assert.Equal(-3f, player.transform.position.x);
+        }
     }
 
     [Fact]

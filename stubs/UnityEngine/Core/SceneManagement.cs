@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine (Unity engine): UnityEngine.SceneManagement. A scene is built by the
-// builder the host registered under its name (SceneManager.RegisterScene).
+// builder the host registered under its name (SceneManager.RegisterScene); names match regardless of case, as in Unity.
 using System;
 using System.Collections.Generic;
 
@@ -67,7 +67,7 @@ namespace UnityEngine.SceneManagement
             public AsyncOperation Op;
         }
 
-        static readonly Dictionary<string, Action> s_Builders = new Dictionary<string, Action>();
+        static readonly Dictionary<string, Action> s_Builders = new Dictionary<string, Action>(StringComparer.OrdinalIgnoreCase);
         static readonly List<string> s_BuildOrder = new List<string>();
         static readonly List<SceneData> s_Loaded = new List<SceneData>();
         static readonly List<PendingOp> s_Pending = new List<PendingOp>();
@@ -266,6 +266,7 @@ namespace UnityEngine.SceneManagement
             Action build = null;
             if (name == null || !s_Builders.TryGetValue(name, out build))
                 Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
+            else name = s_BuildOrder.Find(n => s_Builders.Comparer.Equals(n, name));
             if (mode == LoadSceneMode.Single)
             {
                 foreach (var s in s_Loaded.ToArray()) UnloadNow(s);

@@ -62,6 +62,29 @@ public class EnemyLaboratoryTests : EnemyRoomTest
     }
 
     [Fact]
+    public void RatKingWalksToThePlayerByItsWalkClipsRootMotion_AndStopsWhenTheClipChanges()
+    {
+        RatKing ratKing = null;
+        Room(new Vector3(3, 0, 0), enemies => ratKing = RatKing(enemies, r =>
+        {
+            r.m_WalkRate = 100;
+            r.m_AttackRate = r.m_DashRate = r.m_JumpRate = 0;
+            r.m_WalkCountRange = new Vector2Int(1, 2);
+            r.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController("RatKing",
+                new AnimationClip("walk", 1f) { averageSpeed = new Vector3(0.5f, 0, 0) });
+        }));
+        var go = ratKing.gameObject;
+        ratKing.StartBattle();
+        Assert.True(EngineHost.RunUntil(() => Is(go, "walk"), 60));
+        Assert.True(EngineHost.RunUntil(() => Is(go, "wait"), 70));
+        EngineHost.RunFrames(2);
+        float x = go.transform.position.x;
+        Assert.InRange(x, 0.45f, 0.55f);
+        EngineHost.RunFrames(3);
+        Assert.Equal(x, go.transform.position.x);
+    }
+
+    [Fact]
     public void RatKingHoldBindsThePlayerUntilSheMashesFree()
     {
         RatKing ratKing = null;

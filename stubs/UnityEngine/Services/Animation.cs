@@ -2,7 +2,8 @@
 // AnimatorOverrideController, AnimationClip, AnimationEvent).
 // There is no state machine: Play and SetTrigger set the current state by name, and the state's
 // normalizedTime grows with game time over the length of the clip named like the state (1 s when
-// no such clip exists). Animation events are not fired.
+// no such clip exists). The base layer's clip moves the root by its averageSpeed: deltaPosition, then
+// OnAnimatorMove on the GameObject. Animation events are not fired.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -15,6 +16,8 @@ namespace UnityEngine
         /// <summary>Length in seconds; the host may set it.</summary>
         public float length = 1f;
         public float frameRate = 60f;
+        /// <summary>Root motion per second in the animator's local space; the host may set it.</summary>
+        public Vector3 averageSpeed;
 
         public AnimationClip() { }
         public AnimationClip(string name, float length) { this.name = name; this.length = length; }
@@ -131,6 +134,7 @@ namespace UnityEngine
             public readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
             public readonly HashSet<int> triggers = new HashSet<int>();
             public float speed = 1f;
+            public Vector3 deltaPosition;
 
             public void Rebind()
             {
@@ -184,8 +188,8 @@ namespace UnityEngine
 
         public bool applyRootMotion { get; set; }
 
-        /// <summary>No root motion is computed: always zero.</summary>
-        public Vector3 deltaPosition => Vector3.zero;
+        /// <summary>World-space root motion of the last update.</summary>
+        public Vector3 deltaPosition => S.deltaPosition;
 
         public int layerCount => S.layers.Count;
 
@@ -307,6 +311,9 @@ namespace UnityEngine
             foreach (var l in s.layers) l.time += deltaTime * s.speed;
             foreach (int id in s.triggers) s.bools[id] = false;
             s.triggers.Clear();
+            var clip = controller != null ? controller.FindClip(s.layers[0].state) : null;
+            s.deltaPosition = clip != null ? transform.TransformVector(clip.averageSpeed * (deltaTime * s.speed)) : Vector3.zero;
+            gameObject.SendMessage("OnAnimatorMove", SendMessageOptions.DontRequireReceiver);
         }
     }
 }

@@ -63,8 +63,13 @@ namespace NORROVIO.Start
             return this;
         }
 
-        // An animator that has just been (re)activated stands in no state yet.
         void OnEnable()
+        {
+            PlayEntry();
+        }
+
+        // An animator that has just been (re)activated or re-enabled stands in no state yet.
+        void PlayEntry()
         {
             if (m_Animator != null && !string.IsNullOrEmpty(m_EntryState) && m_Animator.GetCurrentAnimatorStateInfo(m_Layer).IsName(""))
             {
@@ -80,6 +85,7 @@ namespace NORROVIO.Start
                 return;
             }
 
+            PlayEntry();
             var info = m_Animator.GetCurrentAnimatorStateInfo(m_Layer);
             foreach (var transition in m_Transitions)
             {

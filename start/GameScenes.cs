@@ -147,9 +147,12 @@ namespace NORROVIO.Start
         {
             var go = new GameObject("UI_Transition");
             go.tag = "UI";
-            // Clip lengths as UI_Transition's fade times imply: in 1/2 s, out 1/6 s at speed 1.
-            go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController("ui_transition",
-                new AnimationClip("in", 0.5f), new AnimationClip("out", 1f / 6f));
+            // Clip lengths as UI_Transition's fade times imply: in 1/2 s, out 1/6 s at speed 1; the entry state,
+            // where the animator re-enabled after a flash starts, one frame.
+            var animator = go.AddComponent<Animator>();
+            animator.runtimeAnimatorController = new RuntimeAnimatorController("ui_transition",
+                new AnimationClip("idle", 1f / 60f), new AnimationClip("in", 0.5f), new AnimationClip("out", 1f / 6f));
+            AnimatorTransitions.Add(animator).Entry("idle");
             var transition = go.AddComponent<UI_Transition>();
             transition.m_PanelImage = go.AddComponent<RawImage>();
             transition.m_LoadingText = Child(go, "Loading").AddComponent<Text>();

@@ -77,6 +77,24 @@ public class RoomFlowTests : RoomScene
         Assert.False(UI.IsUiDead);
     }
 
+    [Fact]
+    public void GameOver_ItsScreenRunsItsWholeLengthAtEveryDeath()
+    {
+        Room("Forest3", root => Killer(root, 1f), restartScene: true);
+        Enter("Forest3");
+        for (int death = 1; death <= 3; death++)
+        {
+            var dead = player;
+            Check(Hold(KeyCode.RightArrow, () => UI.IsRunningGameOver(), 10), "the game over screen runs " + death);
+            Tap(KeyCode.X);
+            EngineHost.RunSeconds(1.9f);
+            Check(UI.IsRunningGameOver(), "the screen runs on " + death);
+            Check(RunUntil(() => !UI.IsRunningGameOver(), 0.2f), "and ends");
+            Tap(KeyCode.X);
+            Check(RunUntil(() => player != dead && Sequence.isStateGame, 10), "the restart scene loads");
+        }
+    }
+
     [Theory]
     [InlineData(typeof(BindDead), "game over")]
     [InlineData(typeof(DeadLineGameOver), "game over")]

@@ -160,6 +160,7 @@ namespace UnityEngine
             {
                 if (a == null) { live.Remove(a); continue; }
                 if (a.isActiveAndEnabled) a.Advance(deltaTime);
+                else a.S.Rebind();   // disabled or deactivated: back to the default state, as Unity does
             }
         }
 
@@ -195,8 +196,6 @@ namespace UnityEngine
 
         void Awake() => _ = S;
         void OnEnable() => _ = S;
-        // Deactivating the GameObject resets the animator, as Unity does; disabling only the component freezes it.
-        void OnDisable() { if (enabled) S.Rebind(); }
         void OnDestroy() => live.Remove(this);
 
         /// <summary>Deterministic hash of a name (CRC-32 of its UTF-8 bytes).</summary>

@@ -151,6 +151,20 @@ public class CostumeAndBundleTests : EngineTest
     }
 
     [Fact]
+    public void Cos1PlayerControllerSwingsTheHammerAsLongAsTheDefault()
+    {
+        SaveCostume(CostumeType.Cos1);
+        StartGame();
+        var player = GameObject.FindGameObjectWithTag("Player");
+        var hammer = player.GetComponent<HammerAction>();
+        Tap(KeyCode.X);
+        Assert.True(hammer.isAttacking);
+        Assert.True(EngineHost.RunUntil(() => !hammer.isAttacking, 30));   // 0.45 s, as without the costume
+        var controller = (AnimatorOverrideController)player.GetComponent<Animator>().runtimeAnimatorController;
+        Assert.Equal("labiane_attack1_cos1", controller["labiane_attack1"].name);
+    }
+
+    [Fact]
     public void EnemySpawnedLaterTakesOnlyTheClipsPreloadedForTheScenesGroup()
     {
         SaveCostume(CostumeType.Cos1);

@@ -4,8 +4,9 @@
 //   {"name": "bundle", "assets": [{"name": "Assets/x/clip.anim", "type": "AnimationClip", "length": 2.5},
 //                                 {"name": "readme", "type": "TextAsset", "text": "..."}],
 //    "bundles": [{"name": "bundle", "dependencies": ["other"]}]}
-// TextAsset takes "text" (or "base64"); AudioClip and AnimationClip take "length"; any other type comes back
-// as a blank placeholder of that type with the asset's name. "bundles" feeds the AssetBundleManifest that
+// TextAsset takes "text" (or "base64"); AudioClip and AnimationClip take "length"; AnimatorOverrideController
+// takes "clips", each overriding the clip "original" ({"original": "walk", "name": "walk_b", "length": 0.5}); any
+// other type comes back as a blank placeholder of that type with the asset's name. "bundles" feeds the AssetBundleManifest that
 // LoadAsset<AssetBundleManifest> gives (from a bundle named "AssetBundleManifest", a bundle with "bundles",
 // or an asset of type AssetBundleManifest carrying its own "bundles").
 using System;
@@ -158,6 +159,9 @@ namespace UnityEngine
                 if (asset is AudioClip audio) audio.length = (float)e.data["length"];
                 if (asset is AnimationClip anim) anim.length = (float)e.data["length"];
             }
+            if (asset is AnimatorOverrideController controller && e.data["clips"] is JArray clips)
+                foreach (var clip in clips)
+                    controller[(string)clip["original"]] = new AnimationClip((string)clip["name"], (float?)clip["length"] ?? 1f);
             return e.instance = asset is Component c ? c.gameObject : asset;
         }
 

@@ -2,7 +2,8 @@
 // AnimatorOverrideController, AnimationClip, AnimationEvent).
 // There is no state machine: Play and SetTrigger set the current state by name, and the state's
 // normalizedTime grows with game time over the length of the clip named like the state (1 s when
-// no such clip exists). Animation events are not fired.
+// no such clip exists). The base layer's clip moves the root by its averageSpeed: deltaPosition, then
+// OnAnimatorMove on the GameObject. Animation events are not fired.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -15,6 +16,8 @@ namespace UnityEngine
         /// <summary>Length in seconds; the host may set it.</summary>
         public float length = 1f;
         public float frameRate = 60f;
+        /// <summary>Root motion per second in the animator's local space; the host may set it.</summary>
+        public Vector3 averageSpeed;
 
         public AnimationClip() { }
         public AnimationClip(string name, float length) { this.name = name; this.length = length; }
@@ -131,6 +134,7 @@ namespace UnityEngine
             public readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
             public readonly HashSet<int> triggers = new HashSet<int>();
             public float speed = 1f;
+            public Vector3 deltaPosition;
 
             public void Rebind()
             {
@@ -156,6 +160,7 @@ namespace UnityEngine
             {
                 if (a == null) { live.Remove(a); continue; }
                 if (a.isActiveAndEnabled) a.Advance(deltaTime);
+                else a.S.Rebind();   // disabled or deactivated: back to the default state, as Unity does
             }
         }
 
@@ -184,15 +189,13 @@ namespace UnityEngine
 
         public bool applyRootMotion { get; set; }
 
-        /// <summary>No root motion is computed: always zero.</summary>
-        public Vector3 deltaPosition => Vector3.zero;
+        /// <summary>World-space root motion of the last update.</summary>
+        public Vector3 deltaPosition => S.deltaPosition;
 
         public int layerCount => S.layers.Count;
 
         void Awake() => _ = S;
         void OnEnable() => _ = S;
-        // Deactivating the GameObject resets the animator, as Unity does; disabling only the component freezes it.
-        void OnDisable() { if (enabled) S.Rebind(); }
         void OnDestroy() => live.Remove(this);
 
         /// <summary>Deterministic hash of a name (CRC-32 of its UTF-8 bytes).</summary>
@@ -307,6 +310,9 @@ namespace UnityEngine
             foreach (var l in s.layers) l.time += deltaTime * s.speed;
             foreach (int id in s.triggers) s.bools[id] = false;
             s.triggers.Clear();
+            var clip = controller != null ? controller.FindClip(s.layers[0].state) : null;
+            s.deltaPosition = clip != null ? transform.TransformVector(clip.averageSpeed * (deltaTime * s.speed)) : Vector3.zero;
+            gameObject.SendMessage("OnAnimatorMove", SendMessageOptions.DontRequireReceiver);
         }
     }
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Each test starts from an empty engine world with its own data folder
-/// (saves, PlayerPrefs), as a fresh start of the game would.
+/// (saves), as a fresh start of the game would.
 /// </summary>
 public abstract class EngineTest : IDisposable
 {

@@ -4,6 +4,5 @@ namespace DG.Tweening
 {
     public static class DOTween
     {
-        public const string Version = "stand-in";
     }
 }

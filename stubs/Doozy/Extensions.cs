@@ -4,6 +4,5 @@ namespace Doozy.Engine.Extensions
 {
     public static class DoozyExtensionsInfo
     {
-        public const string Description = "Stand-in namespace, no members used";
     }
 }

@@ -4,6 +4,5 @@ namespace EasingCore
 {
     public static class Easing
     {
-        public const string Description = "Stand-in namespace, no members used";
     }
 }

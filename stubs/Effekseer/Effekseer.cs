@@ -4,6 +4,5 @@ namespace Effekseer
 {
     public static class EffekseerInfo
     {
-        public const string Description = "Stand-in namespace, no members used";
     }
 }

@@ -4,7 +4,6 @@ namespace Sirenix
 {
     public static class OdinInfo
     {
-        public const string Description = "Stand-in for the Odin inspector attributes";
     }
 }
 
@@ -12,6 +11,5 @@ namespace Sirenix.Utilities
 {
     public static class UtilitiesInfo
     {
-        public const string Description = "Stand-in namespace, no members used";
     }
 }

@@ -8,14 +8,6 @@ namespace UniRx
 {
     public static class Observable
     {
-        /// <summary>Emits 0, 1, 2… once per frame, counted from the subscription.</summary>
-        public static IObservable<long> EveryUpdate() =>
-            Rx.Defer(() =>
-            {
-                long frame = 0;
-                return Rx.Select(GameClock.Frames, _ => frame++);
-            });
-
         public static IObservable<long> Interval(TimeSpan period) =>
             Rx.Defer(() => Rx.Interval(period, GameClock.Scheduler));
 

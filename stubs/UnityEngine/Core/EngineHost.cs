@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine (Unity engine): the frame loop that Unity's player runs, driven by
-// the host program or tests. Lifecycle messages, coroutines, Invoke, deferred Destroy.
+// the host program or tests. Lifecycle messages, coroutines, deferred Destroy.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,7 +11,7 @@ namespace UnityEngine
     {
         // Subscribers stay across Reset(); other parts subscribe from module initializers.
         public static event Action<float> FixedStepped;   // after FixedUpdate messages, each fixed step
-        public static event Action<float> Updated;        // after Update, coroutines and Invoke, with Time.deltaTime
+        public static event Action<float> Updated;        // after Update and coroutines, with Time.deltaTime
         public static event Action FrameEnded;            // very end of the frame, after destroys
         public static event Action ResetDone;             // after Reset() has cleared everything
 
@@ -19,15 +19,6 @@ namespace UnityEngine
                   PhaseLate = 5, PhaseEndOfFrame = 6, PhaseEnding = 7;
         internal const int WaitNone = 0, WaitFrame = 1, WaitTime = 2, WaitOp = 3, WaitFixed = 4,
                            WaitEndOfFrame = 5, WaitCoroutine = 6;
-
-        sealed class InvokeEntry
-        {
-            public MonoBehaviour Owner;
-            public string Name;
-            public double Due;
-            public float Repeat;
-            public bool Dead;
-        }
 
         struct PendingDestroy
         {
@@ -39,7 +30,6 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         static readonly List<MonoBehaviour> s_StartQueue = new List<MonoBehaviour>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-        static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         static readonly List<PendingDestroy> s_Destroys = new List<PendingDestroy>();
         static readonly List<ScriptableObject> s_Scriptables = new List<ScriptableObject>();
         static readonly List<GameObject> s_PendingSync = new List<GameObject>();
@@ -66,7 +56,6 @@ namespace UnityEngine
                 s_Phase = PhaseUpdate;
                 CallAll(3);
                 ResumeCoroutines(PhaseUpdate);
-                RunInvokes();
                 Raise(Updated, Time.deltaTime);
 
                 s_Phase = PhaseLate;
@@ -155,13 +144,6 @@ namespace UnityEngine
             return go;
         }
 
-        // Sends OnApplicationQuit to every live MonoBehaviour.
-        public static void Quit()
-        {
-            foreach (var b in s_Behaviours.ToArray())
-                if (!b.m_Destroyed && b.m_Awoken) Messages.Call(b, b.m_Messages.OnApplicationQuit);
-        }
-
         // Destroys every object, clears scenes, scene registrations and timers, resets Time.
         public static void Reset()
         {
@@ -187,7 +169,6 @@ namespace UnityEngine
                 s_Behaviours.Clear();
                 s_StartQueue.Clear();
                 s_Coroutines.Clear();
-                s_Invokes.Clear();
                 s_Destroys.Clear();
                 s_Scriptables.Clear();
                 s_DeadObjects = 0;
@@ -281,7 +262,6 @@ namespace UnityEngine
         static void Compact()
         {
             s_Coroutines.RemoveAll(c => c.m_Done);
-            s_Invokes.RemoveAll(e => e.Dead || e.Owner.m_Destroyed);
             if (s_DeadObjects > 64)
             {
                 s_GameObjects.RemoveAll(g => g.m_Destroyed);
@@ -604,14 +584,14 @@ namespace UnityEngine
         }
 
         // ================= coroutines =================
-        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
         {
             if (mb.m_Destroyed || mb.m_Dying || mb.m_GameObject is null || !mb.m_GameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { m_Owner = mb, m_Routine = routine, m_MethodName = methodName };
+            var co = new Coroutine { m_Owner = mb, m_Routine = routine };
             s_Coroutines.Add(co);
             mb.m_CoroutineCount++;
             Advance(co);
@@ -745,41 +725,6 @@ namespace UnityEngine
                 co.m_Wait = WaitNone;
                 co.m_Op = null;
                 Advance(co);
-            }
-        }
-
-        // ================= Invoke =================
-        internal static void AddInvoke(MonoBehaviour mb, string name, float time, float repeat)
-        {
-            if (mb.m_Destroyed) return;
-            s_Invokes.Add(new InvokeEntry { Owner = mb, Name = name, Due = Time.s_Time + Math.Max(0f, time), Repeat = repeat });
-        }
-
-        internal static void CancelInvokes(MonoBehaviour mb, string name)
-        {
-            foreach (var e in s_Invokes)
-                if (e.Owner == (object)mb && (name == null || e.Name == name)) e.Dead = true;
-        }
-
-        internal static bool IsInvoking(MonoBehaviour mb, string name)
-        {
-            foreach (var e in s_Invokes)
-                if (!e.Dead && e.Owner == (object)mb && (name == null || e.Name == name)) return true;
-            return false;
-        }
-
-        static void RunInvokes()
-        {
-            int n = s_Invokes.Count;
-            for (int i = 0; i < n; i++)
-            {
-                var e = s_Invokes[i];
-                if (e.Dead) continue;
-                if (e.Owner.m_Destroyed) { e.Dead = true; continue; }
-                if (Time.s_Time + 1e-5 < e.Due) continue;
-                if (e.Repeat > 0f) e.Due += e.Repeat;
-                else e.Dead = true;
-                Messages.InvokeByName(e.Owner, e.Name);
             }
         }
     }

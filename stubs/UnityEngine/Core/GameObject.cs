@@ -106,25 +106,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (var c in m_Components)
-                if (!c.m_Destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-            return null;
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
-        public bool TryGetComponent(Type type, out Component component)
-        {
-            component = GetComponent(type);
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
@@ -139,14 +120,6 @@ namespace UnityEngine
                 if (c is T t && !c.m_Destroyed) results.Add(t);
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (var c in m_Components)
-                if (type.IsInstanceOfType(c) && !c.m_Destroyed) list.Add(c);
-            return list.ToArray();
-        }
-
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 
         public T GetComponentInChildren<T>(bool includeInactive)
@@ -154,8 +127,6 @@ namespace UnityEngine
             var c = GetComponentInChildren(typeof(T), includeInactive);
             return c == null ? default(T) : (T)(object)c;
         }
-
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
@@ -173,8 +144,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
-
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
         {
             results.Clear();
@@ -182,8 +151,6 @@ namespace UnityEngine
             if (includeInactive || ActiveChain) CollectInChildren(this, typeof(T), includeInactive, list, false);
             foreach (var c in list) results.Add((T)(object)c);
         }
-
-        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
@@ -206,49 +173,6 @@ namespace UnityEngine
             return false;
         }
 
-        public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
-
-        public T GetComponentInParent<T>(bool includeInactive)
-        {
-            var c = GetComponentInParent(typeof(T), includeInactive);
-            return c == null ? default(T) : (T)(object)c;
-        }
-
-        public Component GetComponentInParent(Type type) { return GetComponentInParent(type, false); }
-
-        public Component GetComponentInParent(Type type, bool includeInactive)
-        {
-            for (var t = m_Transform; t != null; t = t.m_Parent)
-            {
-                var go = t.m_GameObject;
-                if (!includeInactive && !go.ActiveChain) continue;
-                var c = go.GetComponent(type);
-                if (c != null) return c;
-            }
-            return null;
-        }
-
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            var list = new List<T>();
-            foreach (var c in GetComponentsInParent(typeof(T), includeInactive)) list.Add((T)(object)c);
-            return list.ToArray();
-        }
-
-        public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
-        {
-            var list = new List<Component>();
-            for (var t = m_Transform; t != null; t = t.m_Parent)
-            {
-                var go = t.m_GameObject;
-                if (!includeInactive && !go.ActiveChain) continue;
-                list.AddRange(go.GetComponents(type));
-            }
-            return list.ToArray();
-        }
-
         // ---- messages ----
         public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
@@ -257,26 +181,6 @@ namespace UnityEngine
             bool received = activeInHierarchy && Messages.Send(this, methodName, value);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool received = false;
-            for (var t = m_Transform; t != null; t = t.m_Parent)
-                if (t.m_GameObject.activeInHierarchy) received |= Messages.Send(t.m_GameObject, methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool received = activeInHierarchy && Broadcast(this, methodName, parameter);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
         }
 
         static bool Broadcast(GameObject go, string methodName, object value)

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine (Unity engine): finding and calling script messages
-// (Awake, Start, Update, ..., SendMessage, Invoke) by name through reflection, cached per type.
+// (Awake, Start, Update, ..., SendMessage) by name through reflection, cached per type.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -63,7 +63,7 @@ namespace UnityEngine
             try { result = m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, null, null); }
             catch (Exception e) { EngineHost.Report(e); return; }
             if (result is IEnumerator routine && target is MonoBehaviour mb && mb.gameObject != null && mb.gameObject.activeInHierarchy)
-                EngineHost.StartCoroutine(mb, routine, m.Name);
+                EngineHost.StartCoroutine(mb, routine);
         }
 
         static MethodInfo[] Named(Type type, string name)
@@ -107,27 +107,6 @@ namespace UnityEngine
                 catch (Exception e) { EngineHost.Report(e); }
             }
             return received;
-        }
-
-        // Invoke(name): parameterless only.
-        public static bool InvokeByName(MonoBehaviour mb, string name)
-        {
-            var m = Find(mb.GetType(), name);
-            if (m == null)
-            {
-                Debug.LogError("Trying to Invoke method: " + mb.GetType().Name + "." + name + " couldn't be called.");
-                return false;
-            }
-            Call(mb, m);
-            return true;
-        }
-
-        // StartCoroutine(name[, value]).
-        public static IEnumerator CallForEnumerator(MonoBehaviour mb, string name, object value)
-        {
-            var m = Pick(mb.GetType(), name, value, true);
-            if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType)) return null;
-            return (IEnumerator)m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : new[] { value }, null);
         }
     }
 }

@@ -19,8 +19,6 @@ namespace UnityEngine
         internal virtual string GetName() { return m_Name; }
         internal virtual void SetName(string value) { m_Name = value ?? ""; }
 
-        public int GetInstanceID() { return m_InstanceId; }
-
         public override string ToString()
         {
             return IsAlive(this) ? name + " (" + GetType().FullName + ")" : "null";
@@ -80,31 +78,6 @@ namespace UnityEngine
         }
 
         // ---- Instantiate ----
-        public static Object Instantiate(Object original)
-        {
-            return Cloner.Instantiate(original, null, false, false, false, default(Vector3), default(Quaternion));
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent, true, false, false, default(Vector3), default(Quaternion));
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Cloner.Instantiate(original, parent, true, instantiateInWorldSpace, false, default(Vector3), default(Quaternion));
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Instantiate(original, null, false, true, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent, true, true, true, position, rotation);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Cloner.Instantiate(original, null, false, false, false, default(Vector3), default(Quaternion));
@@ -132,8 +105,6 @@ namespace UnityEngine
 
         // ---- Find ----
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T), false); }
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object { return (T)FindObjectOfType(typeof(T), includeInactive); }
-        public static Object FindObjectOfType(Type type) { return FindObjectOfType(type, false); }
 
         public static Object FindObjectOfType(Type type, bool includeInactive)
         {
@@ -148,15 +119,6 @@ namespace UnityEngine
         {
             var list = new List<T>();
             EngineHost.ForEachLiveObject(typeof(T), includeInactive, o => { list.Add((T)o); return true; });
-            return list.ToArray();
-        }
-
-        public static Object[] FindObjectsOfType(Type type) { return FindObjectsOfType(type, false); }
-
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive)
-        {
-            var list = new List<Object>();
-            EngineHost.ForEachLiveObject(type, includeInactive, o => { list.Add(o); return true; });
             return list.ToArray();
         }
     }

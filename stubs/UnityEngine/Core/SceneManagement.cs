@@ -16,8 +16,6 @@ namespace UnityEngine.SceneManagement
 
     public enum LoadSceneMode { Single = 0, Additive = 1 }
 
-    public enum UnloadSceneOptions { None = 0, UnloadAllEmbeddedSceneObjects = 1 }
-
     public struct Scene : IEquatable<Scene>
     {
         internal readonly SceneData m_Data;
@@ -25,11 +23,6 @@ namespace UnityEngine.SceneManagement
 
         public int handle { get { return m_Data?.m_Handle ?? 0; } }
         public string name { get { return m_Data?.m_Name; } }
-        public string path { get { return m_Data == null ? "" : "Assets/Scenes/" + m_Data.m_Name + ".unity"; } }
-        public int buildIndex { get { return m_Data?.m_BuildIndex ?? -1; } }
-        public bool isLoaded { get { return m_Data != null && m_Data.m_Loaded; } }
-        public int rootCount { get { return m_Data == null ? 0 : LiveRoots().Count; } }
-        public bool IsValid() { return m_Data != null; }
 
         List<GameObject> LiveRoots()
         {
@@ -41,12 +34,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public GameObject[] GetRootGameObjects() { return LiveRoots().ToArray(); }
-
-        public void GetRootGameObjects(List<GameObject> rootGameObjects)
-        {
-            rootGameObjects.Clear();
-            rootGameObjects.AddRange(LiveRoots());
-        }
 
         public bool Equals(Scene other) { return ReferenceEquals(m_Data, other.m_Data); }
         public override bool Equals(object other) { return other is Scene s && Equals(s); }
@@ -85,21 +72,7 @@ namespace UnityEngine.SceneManagement
             s_Builders[name] = build;
         }
 
-        public static bool IsSceneRegistered(string name) { return name != null && s_Builders.ContainsKey(name); }
-
         public static int sceneCount { get { return s_Loaded.Count; } }
-        public static int sceneCountInBuildSettings { get { return s_BuildOrder.Count; } }
-
-        public static Scene GetActiveScene() { return new Scene(ActiveData()); }
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (scene.m_Data == null || !s_Loaded.Contains(scene.m_Data)) return false;
-            var old = s_Active;
-            s_Active = scene.m_Data;
-            if (old != s_Active) activeSceneChanged?.Invoke(new Scene(old), scene);
-            return true;
-        }
 
         public static Scene GetSceneAt(int index)
         {
@@ -114,23 +87,11 @@ namespace UnityEngine.SceneManagement
             return default(Scene);
         }
 
-        public static Scene GetSceneByBuildIndex(int buildIndex)
-        {
-            foreach (var s in s_Loaded)
-                if (s.m_BuildIndex == buildIndex) return new Scene(s);
-            return default(Scene);
-        }
-
         // Outside a frame the load happens at once; inside a frame, at the start of the next one.
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
             if (EngineHost.InFrame) s_Pending.Add(new PendingOp { Name = sceneName, Mode = mode, Op = new AsyncOperation() });
             else DoLoad(sceneName, mode);
-        }
-
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            LoadScene(NameOfIndex(sceneBuildIndex), mode);
         }
 
         // Done at the start of the next frame.
@@ -141,22 +102,7 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            return LoadSceneAsync(NameOfIndex(sceneBuildIndex), mode);
-        }
-
         public static AsyncOperation UnloadSceneAsync(string sceneName) { return Unload(GetSceneByName(sceneName).m_Data, sceneName); }
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return Unload(GetSceneByBuildIndex(sceneBuildIndex).m_Data, "#" + sceneBuildIndex); }
-        public static AsyncOperation UnloadSceneAsync(Scene scene) { return Unload(scene.m_Data, scene.name); }
-        public static AsyncOperation UnloadSceneAsync(string sceneName, UnloadSceneOptions options) { return UnloadSceneAsync(sceneName); }
-        public static AsyncOperation UnloadSceneAsync(Scene scene, UnloadSceneOptions options) { return UnloadSceneAsync(scene); }
-
-        public static void MoveGameObjectToScene(GameObject go, Scene scene)
-        {
-            if (go == null || scene.m_Data == null || go.transform.parent != null) return;
-            MoveRoot(go, scene.m_Data);
-        }
 
         static AsyncOperation Unload(SceneData data, string label)
         {
@@ -168,11 +114,6 @@ namespace UnityEngine.SceneManagement
             var op = new AsyncOperation();
             s_Pending.Add(new PendingOp { Unload = true, Target = data, Op = op });
             return op;
-        }
-
-        static string NameOfIndex(int index)
-        {
-            return index >= 0 && index < s_BuildOrder.Count ? s_BuildOrder[index] : "#" + index;
         }
 
         // ---- engine side ----

@@ -12,11 +12,6 @@ namespace UnityEngine
 
         // Game time advanced per frame (Unity's captureDeltaTime); the host may change it.
         public static float captureDeltaTime { get; set; } = DefaultStep;
-        public static int captureFramerate
-        {
-            get { return captureDeltaTime > 0f ? (int)System.Math.Round(1f / captureDeltaTime) : 0; }
-            set { captureDeltaTime = value > 0 ? 1f / value : DefaultStep; }
-        }
 
         public static float timeScale
         {
@@ -26,21 +21,14 @@ namespace UnityEngine
 
         public static float deltaTime { get { return s_InFixed ? fixedDeltaTime : s_DeltaTime; } }
         public static float unscaledDeltaTime { get { return s_InFixed ? fixedUnscaledDeltaTime : s_UnscaledDeltaTime; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static float time { get { return (float)(s_InFixed ? s_FixedTime : s_Time); } }
         public static double timeAsDouble { get { return s_InFixed ? s_FixedTime : s_Time; } }
         public static float unscaledTime { get { return (float)s_UnscaledTime; } }
-        public static double unscaledTimeAsDouble { get { return s_UnscaledTime; } }
         public static float realtimeSinceStartup { get { return (float)s_UnscaledTime; } }
-        public static double realtimeSinceStartupAsDouble { get { return s_UnscaledTime; } }
-        public static float timeSinceLevelLoad { get { return (float)(s_Time - s_LevelLoadTime); } }
-        public static float fixedTime { get { return (float)s_FixedTime; } }
         public static float fixedDeltaTime { get; set; } = DefaultStep;
         public static float fixedUnscaledDeltaTime { get { return s_TimeScale > 0f ? fixedDeltaTime / s_TimeScale : fixedDeltaTime; } }
         public static float maximumDeltaTime { get; set; } = 1f / 3f;
-        public static bool inFixedTimeStep { get { return s_InFixed; } }
         public static int frameCount { get; internal set; }
-        public static int renderedFrameCount { get { return frameCount; } }
 
         internal static void ResetAll()
         {

@@ -44,20 +44,10 @@ namespace UnityEngine
             get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); }
         }
 
-        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.FromToRotation(Vector3.forward, value); } }
-
         public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
         {
             this.rotation = rotation;
             this.position = position;
-        }
-
-        public void SetLocalPositionAndRotation(Vector3 localPosition, Quaternion localRotation)
-        {
-            m_LocalPosition = localPosition;
-            m_LocalRotation = localRotation;
         }
 
         public Vector3 TransformPoint(Vector3 point)
@@ -66,19 +56,13 @@ namespace UnityEngine
             return m_Parent == null ? p : m_Parent.TransformPoint(p);
         }
 
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
-
         public Vector3 InverseTransformPoint(Vector3 point)
         {
             var p = m_Parent == null ? point : m_Parent.InverseTransformPoint(point);
             return DivideScale(Quaternion.Inverse(m_LocalRotation) * (p - m_LocalPosition), m_LocalScale);
         }
-
-        public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
         public Vector3 TransformVector(Vector3 vector) { return TransformPoint(vector) - TransformPoint(Vector3.zero); }
-        public Vector3 InverseTransformVector(Vector3 vector) { return InverseTransformPoint(vector) - InverseTransformPoint(Vector3.zero); }
 
         static Vector3 DivideScale(Vector3 v, Vector3 s)
         {
@@ -93,31 +77,6 @@ namespace UnityEngine
         }
 
         public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-        public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
-
-        public void Translate(Vector3 translation, Transform relativeTo)
-        {
-            position += relativeTo != null ? relativeTo.TransformDirection(translation) : translation;
-        }
-
-        public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
-
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            var q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * q;
-            else rotation = q * rotation;
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self); }
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) { Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo); }
-
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-        {
-            var q = Quaternion.AngleAxis(angle, axis);
-            if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * q;
-            else rotation = q * rotation;
-        }
 
         // ---- hierarchy ----
         public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
@@ -179,11 +138,6 @@ namespace UnityEngine
             }
         }
 
-        public void DetachChildren()
-        {
-            foreach (var c in m_Children.ToArray()) c.SetParent(null, true);
-        }
-
         public bool IsChildOf(Transform parent)
         {
             for (var t = this; t != null; t = t.m_Parent)
@@ -205,28 +159,6 @@ namespace UnityEngine
                 t = next;
             }
             return t;
-        }
-
-        public int GetSiblingIndex()
-        {
-            if (m_Parent != null) return m_Parent.m_Children.IndexOf(this);
-            var roots = m_GameObject.scene.m_Data?.m_Roots;
-            return roots == null ? 0 : roots.IndexOf(m_GameObject);
-        }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (m_Parent != null) MoveInList(m_Parent.m_Children, this, index);
-            else if (m_GameObject.scene.m_Data != null) MoveInList(m_GameObject.scene.m_Data.m_Roots, m_GameObject, index);
-        }
-
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-        static void MoveInList<T>(List<T> list, T item, int index)
-        {
-            if (!list.Remove(item)) return;
-            list.Insert(Math.Max(0, Math.Min(index, list.Count)), item);
         }
 
         public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }

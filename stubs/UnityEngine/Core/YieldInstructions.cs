@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour m_Owner;
         internal IEnumerator m_Routine;
-        internal string m_MethodName;
         internal bool m_Done, m_Stopped;
         internal Coroutine m_Child;           // nested IEnumerator started by this one's yield
         internal Coroutine m_WaitingOn;
@@ -61,7 +60,6 @@ namespace UnityEngine
     {
         double m_End = -1;
         public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
 
         public override bool keepWaiting
         {
@@ -90,17 +88,6 @@ namespace UnityEngine
         public bool isDone { get; private set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (isDone) { value?.Invoke(this); return; }
-                m_Completed += value;
-            }
-            remove { m_Completed -= value; }
-        }
 
         internal void SetDone()
         {

@@ -8,8 +8,6 @@ namespace UnityEngine
         public const int DefaultSeed = 12345;
         static System.Random s_Rng = new System.Random(DefaultSeed);
 
-        public static void InitState(int seed) { s_Rng = new System.Random(seed); }
-
         // In [0, 1], both ends included.
         public static float value => (float)(s_Rng.Next(0, 0x1000001) / (double)0x1000000);
 
@@ -22,15 +20,6 @@ namespace UnityEngine
             if (maxExclusive > minInclusive) return minInclusive + (int)(s_Rng.NextDouble() * ((long)maxExclusive - minInclusive));
             if (maxExclusive < minInclusive) return minInclusive - (int)(s_Rng.NextDouble() * ((long)minInclusive - maxExclusive));
             return minInclusive;
-        }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                double angle = s_Rng.NextDouble() * 2.0 * Math.PI, radius = Math.Sqrt(s_Rng.NextDouble());
-                return new Vector2((float)(Math.Cos(angle) * radius), (float)(Math.Sin(angle) * radius));
-            }
         }
     }
 }

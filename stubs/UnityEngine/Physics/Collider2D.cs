@@ -4,12 +4,7 @@ namespace UnityEngine
     public class PhysicsMaterial2D : Object
     {
         public PhysicsMaterial2D() { }
-        public PhysicsMaterial2D(string name) { this.name = name; }
-        public float friction { get; set; } = 0.4f;
-        public float bounciness { get; set; }
     }
-
-    public enum CapsuleDirection2D { Vertical = 0, Horizontal = 1 }
 
     // Axis-aligned box in world space.
     internal struct PhysicsBox2D
@@ -90,20 +85,12 @@ namespace UnityEngine
     public class CapsuleCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = new Vector2(0.5f, 1f);
-        public CapsuleDirection2D direction { get; set; }
         internal override void LocalShape(out Vector2 center, out Vector2 s) { center = offset; s = size; }
     }
 
     public class EdgeCollider2D : Collider2D
     {
         private Vector2[] m_Points = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
-
-        public Vector2[] points
-        {
-            get { return (Vector2[])m_Points.Clone(); }
-            set { m_Points = value == null || value.Length < 2 ? new[] { Vector2.zero, Vector2.zero } : (Vector2[])value.Clone(); }
-        }
-        public int pointCount { get { return m_Points.Length; } }
 
         internal override void LocalShape(out Vector2 center, out Vector2 s)
         {

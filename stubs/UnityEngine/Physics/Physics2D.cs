@@ -50,11 +50,6 @@ namespace UnityEngine
             if (ignore) PhysicsWorld2D.ignoredPairs.Add(pair); else PhysicsWorld2D.ignoredPairs.Remove(pair);
         }
 
-        public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2)
-        {
-            return PhysicsWorld2D.ignoredPairs.Contains(new ColliderPair2D(collider1, collider2));
-        }
-
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
         {
             if (layer1 < 0 || layer1 > 31) throw new ArgumentOutOfRangeException("layer1");
@@ -62,11 +57,6 @@ namespace UnityEngine
             var m = PhysicsWorld2D.layerIgnore;
             if (ignore) { m[layer1] |= 1 << layer2; m[layer2] |= 1 << layer1; }
             else { m[layer1] &= ~(1 << layer2); m[layer2] &= ~(1 << layer1); }
-        }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-        {
-            return (PhysicsWorld2D.layerIgnore[layer1 & 31] & (1 << (layer2 & 31))) != 0;
         }
     }
 

@@ -16,17 +16,6 @@ namespace UnityEngine
         public float distance { get; set; }
         public float fraction { get; set; }
         public Rigidbody2D rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
-        public Transform transform
-        {
-            get
-            {
-                var rb = rigidbody;
-                if (rb != null) return rb.transform;
-                return m_Collider != null ? m_Collider.transform : null;
-            }
-        }
-
-        public static implicit operator bool(RaycastHit2D hit) { return hit.m_Collider != null; }
     }
 
     public struct ContactPoint2D
@@ -65,10 +54,7 @@ namespace UnityEngine
         public Rigidbody2D rigidbody { get; }
         public Rigidbody2D otherRigidbody { get; }
         public Vector2 relativeVelocity { get; }
-        public bool enabled { get { return true; } }
         public ContactPoint2D[] contacts { get { return (ContactPoint2D[])m_Contacts.Clone(); } }
-        public int contactCount { get { return m_Contacts.Length; } }
-        public ContactPoint2D GetContact(int index) { return m_Contacts[index]; }
 
         public GameObject gameObject { get { return rigidbody != null ? rigidbody.gameObject : collider != null ? collider.gameObject : null; } }
         public Transform transform { get { return rigidbody != null ? rigidbody.transform : collider != null ? collider.transform : null; } }

@@ -24,14 +24,9 @@ namespace UnityEngine
             set { transform.position = new Vector3(value.x, value.y, transform.position.z); }
         }
 
-        // Applied at the next fixed step.
-        public void MovePosition(Vector2 target) { hasMoveTarget = true; moveTarget = target; }
-
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
         {
             if (mode == ForceMode2D.Impulse) pendingImpulse += force; else pendingForce += force;
         }
-
-        internal bool IsDynamic { get { return simulated && !isKinematic; } }
     }
 }

@@ -29,7 +29,6 @@ namespace UnityEngine
         Color[] pixels;
 
         Texture2D() { }
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             this.width = width; this.height = height; format = textureFormat;
@@ -41,14 +40,6 @@ namespace UnityEngine
         public void SetPixel(int x, int y, Color color)
         {
             if (pixels != null && x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color;
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            if (pixels == null || pixels.Length == 0) return default;
-            x = x < 0 ? 0 : x >= width ? width - 1 : x;
-            y = y < 0 ? 0 : y >= height ? height - 1 : y;
-            return pixels[y * width + x];
         }
 
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
@@ -88,16 +79,7 @@ namespace UnityEngine
 
     public class Shader : Object
     {
-        static readonly Dictionary<string, Shader> found = new Dictionary<string, Shader>();
-
         Shader() { }
-
-        public static Shader Find(string name)
-        {
-            if (name == null) return null;
-            if (!found.TryGetValue(name, out var shader)) found[name] = shader = new Shader { name = name };
-            return shader;
-        }
     }
 
     public class Material : Object
@@ -107,7 +89,6 @@ namespace UnityEngine
 
         Material() { }
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; values = source.values; name = source.name; }
 
         public Shader shader { get; set; }
         public Color color { get => HasProperty("_Color") ? GetColor("_Color") : Color.white; set => SetColor("_Color", value); }
@@ -115,9 +96,6 @@ namespace UnityEngine
 
         public bool HasProperty(string name) => values != null && name != null && values.ContainsKey(name);
         public void SetFloat(string name, float value) => Set(name, value);
-        public float GetFloat(string name) => Get<float>(name);
-        public void SetInt(string name, int value) => Set(name, (float)value);
-        public int GetInt(string name) => (int)Get<float>(name);
         public void SetColor(string name, Color value) => Set(name, value);
         public Color GetColor(string name) => Get<Color>(name);
         public void SetTexture(string name, Texture value) => Set(name, value);
@@ -131,6 +109,5 @@ namespace UnityEngine
     {
         public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1) { }
-        public static void Blit(Texture source, Material mat, int pass = -1) { }
     }
 }

@@ -22,15 +22,12 @@ namespace UnityEngine.Events
         protected void RemoveCall(Delegate call) => Calls.RemoveAll(c => c.Equals(call));
         // A copy, so listeners added or removed while invoking take effect from the next Invoke.
         protected Delegate[] CurrentCalls() => Calls.ToArray();
-
-        public void RemoveAllListeners() => Calls.Clear();
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => AddCall(call);
-        public void RemoveListener(UnityAction call) => RemoveCall(call);
         public void Invoke() { foreach (UnityAction call in CurrentCalls()) call(); }
     }
 
@@ -40,13 +37,5 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call) => AddCall(call);
         public void RemoveListener(UnityAction<T0> call) => RemoveCall(call);
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in CurrentCalls()) call(arg0); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) => AddCall(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => RemoveCall(call);
-        public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> call in CurrentCalls()) call(arg0, arg1); }
     }
 }

@@ -26,9 +26,7 @@ namespace UnityEngine
 
         // Host side.
         public static void SetKey(KeyCode key, bool down) => Press(keysHeld, keysDown, keysUp, key, down);
-        public static void SetButton(string name, bool down) => Press(buttonsHeld, buttonsDown, buttonsUp, name ?? "", down);
         public static void SetAxis(string name, float value) => axes[name ?? ""] = value;
-        public static void SetJoystickNames(params string[] names) => joystickNames = (string[])(names ?? new string[0]).Clone();
 
         public static void ClearAll()
         {
@@ -47,41 +45,8 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => keysHeld.Contains(key);
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
-        public static bool GetKey(string name) => GetKey(KeyFromName(name));
-        public static bool GetKeyDown(string name) => GetKeyDown(KeyFromName(name));
-        public static bool GetKeyUp(string name) => GetKeyUp(KeyFromName(name));
-
-        public static bool GetButton(string name) => buttonsHeld.Contains(name ?? "");
-        public static bool GetButtonDown(string name) => buttonsDown.Contains(name ?? "");
-        public static bool GetButtonUp(string name) => buttonsUp.Contains(name ?? "");
-
-        // Unknown axes read 0.
-        public static float GetAxis(string name) => GetAxisRaw(name);
         public static float GetAxisRaw(string name) => axes.TryGetValue(name ?? "", out float v) ? v : 0f;
 
         public static string[] GetJoystickNames() => (string[])joystickNames.Clone();
-
-        // Unity's key names: "a", "1", "[1]", "up", "left shift", "joystick 1 button 0", "f1", ...
-        static KeyCode KeyFromName(string name)
-        {
-            string n = (name ?? "").Trim().ToLowerInvariant();
-            if (n.Length == 1 && n[0] >= 'a' && n[0] <= 'z') return KeyCode.A + (n[0] - 'a');
-            if (n.Length == 1 && n[0] >= '0' && n[0] <= '9') return KeyCode.Alpha0 + (n[0] - '0');
-            if (n.Length == 3 && n[0] == '[' && n[1] >= '0' && n[1] <= '9') return KeyCode.Keypad0 + (n[1] - '0');
-            switch (n)
-            {
-                case "up": return KeyCode.UpArrow;
-                case "down": return KeyCode.DownArrow;
-                case "left": return KeyCode.LeftArrow;
-                case "right": return KeyCode.RightArrow;
-                case "enter": return KeyCode.KeypadEnter;
-                case "left ctrl": return KeyCode.LeftControl;
-                case "right ctrl": return KeyCode.RightControl;
-                case "left cmd": return KeyCode.LeftCommand;
-                case "right cmd": return KeyCode.RightCommand;
-            }
-            return Enum.TryParse(n.Replace(" ", ""), true, out KeyCode key) && !char.IsDigit(n[0]) ? key : KeyCode.None;
-        }
     }
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
         public string sortingLayerName { get => SortingLayer.IDToName(layerId); set => layerId = SortingLayer.NameToID(value); }
         public bool receiveShadows { get; set; } = true;
         public Material sharedMaterial { get; set; }
-        public Material material { get => sharedMaterial; set => sharedMaterial = value; }
     }
 
     public class SpriteRenderer : Renderer
@@ -21,7 +20,6 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
     public class MeshRenderer : Renderer { }
@@ -38,8 +36,6 @@ namespace UnityEngine
         static readonly List<(string name, int id)> table = new List<(string, int)> { ("Default", 0) };
 
         public int id { get; private set; }
-        public string name => IDToName(id);
-        public int value => GetLayerValueFromID(id);
 
         public static SortingLayer[] layers
         {
@@ -64,20 +60,15 @@ namespace UnityEngine
         public static int NameToID(string name) { int i = table.FindIndex(l => l.name == name); return i < 0 ? 0 : table[i].id; }
         public static string IDToName(int id) { int i = table.FindIndex(l => l.id == id); return i < 0 ? "<unknown layer>" : table[i].name; }
         public static bool IsValid(int id) => table.FindIndex(l => l.id == id) >= 0;
-        public static int GetLayerValueFromID(int id) => System.Math.Max(0, table.FindIndex(l => l.id == id));
-        public static int GetLayerValueFromName(string name) => System.Math.Max(0, table.FindIndex(l => l.name == name));
     }
 
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
         public bool isPaused { get; private set; }
-        public bool isStopped => !isPlaying && !isPaused;
         public float time { get; set; }
 
         public void Play(bool withChildren = true) { isPlaying = true; isPaused = false; }
         public void Pause(bool withChildren = true) { isPlaying = false; isPaused = true; }
-        public void Stop(bool withChildren = true) { isPlaying = false; isPaused = false; time = 0f; }
-        public void Clear(bool withChildren = true) { }
     }
 }

@@ -16,14 +16,11 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Image : MaskableGraphic
     {
-        float fill = 1f;
         public Sprite sprite { get; set; }
-        public float fillAmount { get => fill; set => fill = value < 0f ? 0f : value > 1f ? 1f : value; }
     }
 
     public class RawImage : MaskableGraphic
@@ -65,19 +62,6 @@ namespace UnityEngine.UI
         public bool isOn { get => on; set => Set(value, true); }
         public void SetIsOnWithoutNotify(bool value) => Set(value, false);
 
-        public ToggleGroup group
-        {
-            get => toggleGroup;
-            set
-            {
-                if (toggleGroup != null) toggleGroup.UnregisterToggle(this);
-                toggleGroup = value;
-                if (value == null) return;
-                value.RegisterToggle(this);
-                if (on) value.NotifyToggleOn(this);
-            }
-        }
-
         void Set(bool value, bool sendCallback)
         {
             if (on == value) return;
@@ -105,9 +89,7 @@ namespace UnityEngine.UI
         public bool allowSwitchOff { get; set; }
 
         public void RegisterToggle(Toggle toggle) { if (!Toggles.Contains(toggle)) Toggles.Add(toggle); }
-        public void UnregisterToggle(Toggle toggle) => Toggles.Remove(toggle);
         public bool AnyTogglesOn() => Toggles.Exists(t => t.isOn);
-        public IEnumerable<Toggle> ActiveToggles() => Toggles.FindAll(t => t.isOn);
 
         public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
         {
@@ -116,14 +98,6 @@ namespace UnityEngine.UI
                 if (ReferenceEquals(other, toggle)) continue;
                 if (sendCallback) other.isOn = false; else other.SetIsOnWithoutNotify(false);
             }
-        }
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = allowSwitchOff;
-            allowSwitchOff = true;
-            foreach (var t in Toggles.ToArray()) { if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false); }
-            allowSwitchOff = old;
         }
     }
 
@@ -136,13 +110,7 @@ namespace UnityEngine.UI
 
         public float minValue { get => min; set { if (min != value) { min = value; Set(current, true); } } }
         public float maxValue { get => max; set { if (max != value) { max = value; Set(current, true); } } }
-        public bool wholeNumbers { get => whole; set { if (whole != value) { whole = value; Set(current, true); } } }
         public virtual float value { get => whole ? (float)Math.Round(current) : current; set => Set(value, true); }
-        public float normalizedValue
-        {
-            get => max == min ? 0f : (value - min) / (max - min);
-            set => this.value = min + (max - min) * value;
-        }
         public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
         protected virtual void Set(float input, bool sendCallback)
@@ -159,30 +127,17 @@ namespace UnityEngine.UI
 
     public class Dropdown : Selectable
     {
-        int current;
         List<OptionData> optionList = new List<OptionData>();
 
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
         public List<OptionData> options { get => optionList; set => optionList = value ?? new List<OptionData>(); }
-        public int value { get => current; set => Set(value, true); }
-        public void SetValueWithoutNotify(int input) => Set(input, false);
-
-        void Set(int input, bool sendCallback)
-        {
-            if (input == current || optionList.Count == 0) return;
-            current = input < 0 ? 0 : input >= optionList.Count ? optionList.Count - 1 : input;
-            if (sendCallback) onValueChanged.Invoke(current);
-        }
 
         [Serializable]
         public class OptionData
         {
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
-            public OptionData(Sprite image) { this.image = image; }
-            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
             public string text { get; set; }
-            public Sprite image { get; set; }
         }
 
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
@@ -193,9 +148,7 @@ namespace UnityEngine.UI
         string content = "";
 
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public string text { get => content; set => SetText(value, true); }
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
 
         void SetText(string input, bool sendCallback)
         {
@@ -206,10 +159,8 @@ namespace UnityEngine.UI
         }
 
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
     }
 
     public abstract class LayoutGroup : MonoBehaviour { }
-    public class HorizontalLayoutGroup : LayoutGroup { }
     public class VerticalLayoutGroup : LayoutGroup { }
 }

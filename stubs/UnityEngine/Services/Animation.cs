@@ -15,7 +15,6 @@ namespace UnityEngine
     {
         /// <summary>Length in seconds; the host may set it.</summary>
         public float length = 1f;
-        public float frameRate = 60f;
         /// <summary>Root motion per second in the animator's local space; the host may set it.</summary>
         public Vector3 averageSpeed;
 
@@ -63,12 +62,6 @@ namespace UnityEngine
             set => overrides[name] = value;
         }
 
-        public AnimationClip this[AnimationClip clip]
-        {
-            get => clip == null ? null : this[clip.name];
-            set { if (clip != null) this[clip.name] = value; }
-        }
-
         /// <summary>The original clips, each replaced by its override where one is set.</summary>
         public override AnimationClip[] animationClips
         {
@@ -110,10 +103,7 @@ namespace UnityEngine
     {
         public string functionName { get; set; }
         public string stringParameter { get; set; }
-        public float floatParameter { get; set; }
-        public int intParameter { get; set; }
         public Object objectReferenceParameter { get; set; }
-        public float time { get; set; }
         public AnimatorStateInfo animatorStateInfo { get; set; }
     }
 
@@ -187,12 +177,8 @@ namespace UnityEngine
             set => S.speed = value;
         }
 
-        public bool applyRootMotion { get; set; }
-
         /// <summary>World-space root motion of the last update.</summary>
         public Vector3 deltaPosition => S.deltaPosition;
-
-        public int layerCount => S.layers.Count;
 
         void Awake() => _ = S;
         void OnEnable() => _ = S;
@@ -217,13 +203,6 @@ namespace UnityEngine
 
         // ---- parameters ----
         public void SetFloat(string name, float value) => S.floats[StringToHash(name)] = value;
-        public void SetFloat(int id, float value) => S.floats[id] = value;
-        public float GetFloat(string name) => GetFloat(StringToHash(name));
-        public float GetFloat(int id) => S.floats.TryGetValue(id, out var v) ? v : 0f;
-        public void SetInteger(string name, int value) => S.ints[StringToHash(name)] = value;
-        public void SetInteger(int id, int value) => S.ints[id] = value;
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) => S.ints.TryGetValue(id, out var v) ? v : 0;
         public void SetBool(string name, bool value) => S.bools[StringToHash(name)] = value;
         public void SetBool(int id, bool value) => S.bools[id] = value;
         public bool GetBool(string name) => GetBool(StringToHash(name));
@@ -237,12 +216,6 @@ namespace UnityEngine
             S.bools[id] = true;
             S.triggers.Add(id);
             Play(NameOf(id), 0);
-        }
-        public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
-        public void ResetTrigger(int id)
-        {
-            S.bools[id] = false;
-            S.triggers.Remove(id);
         }
 
         // ---- states ----

@@ -24,9 +24,7 @@ namespace UnityEngine
         public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
 
         public static bool isPlaying => true;
-        public static bool isEditor => false;
         public static string unityVersion => "2019.4.40f1";
-        public static int targetFrameRate = -1;
 
         /// <summary>NORROVIO_DATA_PATH if set, else a folder under the local application data; created on demand.</summary>
         public static string persistentDataPath
@@ -54,8 +52,6 @@ namespace UnityEngine
                 return string.IsNullOrEmpty(path) ? Path.Combine(AppContext.BaseDirectory, "StreamingAssets") : path;
             }
         }
-
-        public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
 
         public static void Quit()
         {
@@ -93,7 +89,6 @@ namespace UnityEngine
     public class Display
     {
         public static Display main = new Display();
-        public static Display[] displays = { main };
 
         public int systemWidth = 1920;
         public int systemHeight = 1080;

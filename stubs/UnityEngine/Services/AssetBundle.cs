@@ -24,13 +24,6 @@ namespace UnityEngine
         public AssetBundle assetBundle { get; }
     }
 
-    public class AssetBundleRequest : AsyncOperation
-    {
-        internal AssetBundleRequest(Object asset) { this.asset = asset; SetDone(); }
-        public Object asset { get; }
-        public Object[] allAssets => asset == null ? new Object[0] : new[] { asset };
-    }
-
     public class AssetBundleManifest : Object
     {
         readonly Dictionary<string, string[]> dependencies = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
@@ -43,23 +36,6 @@ namespace UnityEngine
         }
 
         public string[] GetAllAssetBundles() => dependencies.Keys.ToArray();
-
-        public string[] GetDirectDependencies(string assetBundleName) =>
-            dependencies.TryGetValue(assetBundleName, out var d) ? (string[])d.Clone() : new string[0];
-
-        public string[] GetAllDependencies(string assetBundleName)
-        {
-            var result = new List<string>();
-            var pending = new Stack<string>(GetDirectDependencies(assetBundleName));
-            while (pending.Count > 0)
-            {
-                var name = pending.Pop();
-                if (result.Contains(name, StringComparer.OrdinalIgnoreCase)) continue;
-                result.Add(name);
-                foreach (var d in GetDirectDependencies(name)) pending.Push(d);
-            }
-            return result.ToArray();
-        }
     }
 
     public class AssetBundle : Object
@@ -94,11 +70,7 @@ namespace UnityEngine
 
         public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) => new AssetBundleCreateRequest(LoadFromMemory(binary));
 
-        public static AssetBundle LoadFromFile(string path) => File.Exists(path) ? LoadFromMemory(File.ReadAllBytes(path)) : null;
-
         public string[] GetAllAssetNames() => entries.Select(e => e.key.ToLowerInvariant()).ToArray();
-
-        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
         public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
 
         public Object LoadAsset(string name, Type type)
@@ -117,9 +89,6 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public AssetBundleRequest LoadAssetAsync(string name, Type type) => new AssetBundleRequest(LoadAsset(name, type));
-        public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object => new AssetBundleRequest(LoadAsset<T>(name));
 
         public void Unload(bool unloadAllLoadedObjects)
         {

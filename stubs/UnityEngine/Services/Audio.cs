@@ -12,9 +12,6 @@ namespace UnityEngine
     {
         /// <summary>Length in seconds; the host may set it.</summary>
         public float length = 1f;
-        public int frequency = 44100;
-        public int channels = 2;
-        public int samples => (int)(length * frequency);
 
         public AudioClip() { }
         public AudioClip(string name, float length) { this.name = name; this.length = length; }
@@ -71,19 +68,10 @@ namespace UnityEngine
         public float volume = 1f;
         public float pitch = 1f;
         public bool loop;
-        public bool mute;
         public bool playOnAwake = true;
-        public float spatialBlend;
         public AudioMixerGroup outputAudioMixerGroup;
 
         public bool isPlaying => (S.playing && !S.paused) || S.oneShots.Count > 0;
-
-        /// <summary>Position in the clip, in seconds.</summary>
-        public float time
-        {
-            get => S.time;
-            set => S.time = Math.Max(0f, value);
-        }
 
         void OnEnable()
         {
@@ -106,15 +94,6 @@ namespace UnityEngine
             if (s.playing && s.delay <= 0f) Played?.Invoke(this, clip);
         }
 
-        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-            if (clip == null) return;
-            S.oneShots.Add(clip.length);
-            Played?.Invoke(this, clip);
-        }
-
         public void Stop()
         {
             var s = S;
@@ -122,9 +101,6 @@ namespace UnityEngine
             s.time = s.delay = 0f;
             s.oneShots.Clear();
         }
-
-        public void Pause() => S.paused = true;
-        public void UnPause() => S.paused = false;
 
         void Advance(float deltaTime)
         {
@@ -167,6 +143,5 @@ namespace UnityEngine.Audio
 
     public class AudioMixerGroup : Object
     {
-        public AudioMixer audioMixer { get; set; }
     }
 }

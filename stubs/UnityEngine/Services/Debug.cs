@@ -15,13 +15,9 @@ namespace UnityEngine
         public static event Action<LogType, string> Logged;
 
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
         public static void LogWarning(object message) => Write(LogType.Warning, message);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogError(object message, Object context) => Write(LogType.Error, message);
         public static void LogException(Exception exception) => Write(LogType.Exception, Describe(exception));
-        public static void LogException(Exception exception, Object context) => LogException(exception);
 
         static string Describe(Exception e) => e == null ? "Null" : e.GetType().Name + ": " + e.Message;
 

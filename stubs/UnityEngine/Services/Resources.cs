@@ -16,14 +16,7 @@ namespace UnityEngine
         public TextAsset(byte[] bytes) { data = bytes ?? new byte[0]; }
 
         public string text => Encoding.UTF8.GetString(data);
-        public byte[] bytes => (byte[])data.Clone();
         public override string ToString() => text;
-    }
-
-    public class ResourceRequest : AsyncOperation
-    {
-        internal ResourceRequest(Object asset) { this.asset = asset; SetDone(); }
-        public Object asset { get; }
     }
 
     public static class Resources
@@ -42,8 +35,6 @@ namespace UnityEngine
 
         /// <summary>Forgets every registered asset and placeholder.</summary>
         public static void Clear() => assets.Clear();
-
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
         public static Object Load(string path, Type systemTypeInstance)
@@ -63,9 +54,6 @@ namespace UnityEngine
             }
             return placeholder;
         }
-
-        public static ResourceRequest LoadAsync(string path) => new ResourceRequest(Load(path));
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => new ResourceRequest(Load<T>(path));
 
         public static AsyncOperation UnloadUnusedAssets()
         {

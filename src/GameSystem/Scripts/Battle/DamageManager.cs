@@ -21,10 +21,9 @@ public class DamageManager : ManagerBase
     /// </summary>
     protected override void OnNewSceneStart()
     {
-        var root = GameObject.FindGameObjectWithTag("Root");
         foreach (var sceneChangeAndDead in GetComponentsInChildren<SceneChangeAndDead>())
         {
-            sceneChangeAndDead.transform.parent = root.transform;
+            sceneChangeAndDead.transform.parent = sceneBehaviour.transform;
         }
     }
 

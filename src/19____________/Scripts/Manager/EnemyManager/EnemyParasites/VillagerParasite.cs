@@ -327,6 +327,8 @@ public class VillagerParasite : EnemyBase
 				break;
 
 			yield return new WaitForSeconds(m_InfTime);
+			if (m_State != State.Hold)
+				break;
 			var pos = array[i].transform.position;
 			var ret = Physics2D.Linecast(pos + Vector3.up * 0.5f, pos - Vector3.up * 0.5f, 1 << LayerMask.NameToLayer("Ground"));
 			if (ret.collider != null)

@@ -361,7 +361,7 @@ public class SoundManager : ManagerBase
                 arrayClipInfo[i].isEndFunc = isEndFunc;
                 arrayClipInfo[i].playTime = Time.realtimeSinceStartup;
                 arrayClipInfo[i].endAction = endAction;
-                arrayClipInfo[i].soundPastTime = 0;
+                arrayClipInfo[i].soundPastTime = -(deleyTime / 44100f);
                 break;
             }
         }

@@ -292,7 +292,7 @@ namespace NORROVIO.BehaviourTree
                             trAsObject = System.Array.Find(roomObject.GetComponentsInChildren<Transform>(true),
                                 trs => trs.name == param.path);
                         }
-                        newBtObject.obj = trAsObject.gameObject;
+                        newBtObject.obj = trAsObject != null ? trAsObject.gameObject : null;
                     }
                     break;
             }

@@ -174,6 +174,8 @@ public class DirectionHandler : MonoBehaviour
 
     void _SetLocalScaleX(float x)
     {
-        this.transform.localScale = new Vector3(x, 1, 1);
+        Vector3 localScale = this.transform.localScale;
+        localScale.x = Mathf.Abs(localScale.x) * x;
+        this.transform.localScale = localScale;
     }
 }

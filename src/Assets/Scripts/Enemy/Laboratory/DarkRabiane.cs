@@ -579,7 +579,7 @@ namespace Enemy.Laboratory {
 			case State.Contact:    _SetState(State.Escape); break;
 			case State.Escape:     _SetState(State.Contact); break;
 			case State.Shoot:{
-				if (m_AfterShootEscapeRate < Random.value * 100)
+				if (Random.value * 100 < m_AfterShootEscapeRate)
 				{
 					_SetState(State.Escape);
 				}

@@ -174,7 +174,7 @@ public class IronmaidenSpear : EnemyBase
         dir = dir.normalized;
 
         var times = CommonUtillity.DistToTime(dist, speed, acc);
-        float time = Mathf.Max(times.x, times.y);
+        float time = times.x;
 
         // _ 加速
         while (time > 0)

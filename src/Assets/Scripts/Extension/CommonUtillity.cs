@@ -135,7 +135,7 @@ public static class CommonUtillity
         dir = dir.normalized;
 
         var times = DistToTime(dist, speed, acc);
-        float time = Mathf.Max(times.x, times.y);
+        float time = times.x;
 
         transform.position = from;
         while (time > 0f)

@@ -24,8 +24,8 @@ public class FallObject : MonoBehaviour
     {
         m_PlayerControler = GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerControler>();
 
-        m_Animator.OnTriggerEnter2DAsObservable()
-            .Where(_ => !m_IsPlayEnd)
+        m_TriggerCollider.OnTriggerEnter2DAsObservable()
+            .Where(col => !m_IsPlayEnd && Finder.SearchOwner<PlayerControler>(col) == m_PlayerControler)
             .Subscribe(_ =>
             {
                 m_Animator.Play(m_AnimationName);

@@ -189,6 +189,7 @@ namespace Enemy.Laboratory
             m_Animator.Play(m_StateNameWait, 0, 0.0f);
 
             var sec = m_IsFirstWait ? Random.Range(m_WaitTimeRangeFirst.x, m_WaitTimeRangeFirst.y) : Random.Range(m_WaitTimeRange.x, m_WaitTimeRange.y);
+            m_IsFirstWait = false;
 
             yield return new WaitForSeconds(sec);
 

@@ -224,6 +224,7 @@ public class PlayerManager : ManagerBase
         endNewSceneSetup = false;
 
 		isGameOver = false;
+        IsSilentGameOver = false;
 
         applyEatAnimation = false;
 

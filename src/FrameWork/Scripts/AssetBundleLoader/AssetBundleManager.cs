@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
@@ -12,6 +13,11 @@ public class AssetBundleManager : ManagerBase
     /// 読み込み済みのアセットバンドル
     /// </summary>
     private AssetBundleCacheDict m_CacheDict;
+
+    /// <summary>
+    /// 非同期読み込み中のアセットバンドル名
+    /// </summary>
+    private readonly HashSet<string> m_LoadingNames = new HashSet<string>();
 
     private void Awake()
     {
@@ -54,9 +60,15 @@ public class AssetBundleManager : ManagerBase
     public IEnumerator LoadAssetBundleByCryptNameAsync(string cryptName, Action<AssetBundle> loadAction)
     {
         AssetBundle bundle;
+        while (m_LoadingNames.Contains(cryptName))
+        {
+            yield return null;
+        }
         if (!m_CacheDict.TryGetCache(cryptName, out bundle) && _ExistsAssetBundle(cryptName))
         {
+            m_LoadingNames.Add(cryptName);
             yield return AssetBundleLoader.LoadFromFileByCryptNameAsync(cryptName, loaded => bundle = loaded);
+            m_LoadingNames.Remove(cryptName);
             _AddCache(cryptName, bundle);
         }
 

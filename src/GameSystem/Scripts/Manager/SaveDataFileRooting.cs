@@ -37,8 +37,8 @@ public class SaveDataFileRooting
     {
         // APIに想像以上に負荷かかってるかも
         saveDataNameArray = Directory
-            .GetFiles(s_DirectoryPath, "*.json")
-            .Select(( item ) => { return Regex.Replace( item, string.Format("^{0}/", s_DirectoryPath), "" ); } )
+            .GetFiles(FileNameToPath(""), "*.json")
+            .Select(( item ) => { return Path.GetFileName( item ); } )
             .Select(( item ) => { return Regex.Replace( item, ".json$", "" ); } )
             .ToArray();
     }

@@ -57,7 +57,7 @@ namespace NORROVIO.BehaviourTree
 		{
 			get
 			{
-				return children.Count > 0 && children.Count < 3;
+				return children.Count == 2;
 			}
 		}
 

@@ -114,6 +114,10 @@ namespace NORROVIO.BehaviourTree
 					}
 				}
 
+				if (System.Array.IndexOf(arrayResult, TypeStatus.Running) < 0)
+				{
+					return (data.multiType == MultiType.AllSuccess || data.multiType == MultiType.AllFailure) ? TypeStatus.Success : TypeStatus.Failure;
+				}
 				return TypeStatus.Running;
 			}
 			else

@@ -37,9 +37,9 @@ namespace NORROVIO.BehaviourTree
 			_nodeCollider2D = paramsControler.GetObject<Collider2D>(data.ownCollisionLabel);
 			_targetCollider2D = paramsControler.GetObject<Collider2D>(data.targetCollisionLabel);
 
-			_checkPlayerBody = _targetCollider2D.gameObject.layer == LayerMask.NameToLayer("PlayerBody");
+			_checkPlayerBody = _targetCollider2D != null && _targetCollider2D.gameObject.layer == LayerMask.NameToLayer("PlayerBody");
 
-			_DamagedAction = Finder.SearchOwner<DamagedAction>(_targetCollider2D);
+			_DamagedAction = _targetCollider2D != null ? Finder.SearchOwner<DamagedAction>(_targetCollider2D) : null;
 
 			_playerManager = Finder.GetManager<PlayerManager>();
 		}

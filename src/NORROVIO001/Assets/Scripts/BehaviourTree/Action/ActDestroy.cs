@@ -38,9 +38,10 @@ namespace NORROVIO.BehaviourTree
 
 		protected override TypeStatus OnUpdate()
         {
-            if( _targetObject != null)
+            if( data.useLabel)
             {
-                UnityEngine.Object.Destroy(_targetObject);
+                if( _targetObject != null)
+                    UnityEngine.Object.Destroy(_targetObject);
                 return TypeStatus.Success;
             }
 

@@ -268,6 +268,9 @@ namespace UnityEngine
             };
         }
 
+        /// <summary>Always false: states change at once, with no blended transition.</summary>
+        public bool IsInTransition(int layerIndex) { return false; }
+
         float ClipLength(string state)
         {
             var clip = controller != null ? controller.FindClip(state) : null;

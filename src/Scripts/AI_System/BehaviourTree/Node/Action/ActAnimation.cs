@@ -115,7 +115,7 @@ namespace NORROVIO.BehaviourTree {
                 // 初回だったり、終わらなかったり
                 if (!_isFirst && data.isWaitEndAnimation)
                 {
-                    if (_animatorTarget.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1)
+                    if (!_animatorTarget.IsInTransition(0) && _animatorTarget.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1)
                     {
                         status = TypeStatus.Success;
 

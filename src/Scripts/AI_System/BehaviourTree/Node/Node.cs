@@ -291,6 +291,11 @@ namespace NORROVIO.BehaviourTree
                 taggedObject = System.Array.Find(GameObject.FindGameObjectsWithTag(tagName), obj => obj.name == objName);
             }
 
+            if (taggedObject == null)
+            {
+                return null;
+            }
+
             return GetObjectFromObject<T>(taggedObject, pathName);
         }
 

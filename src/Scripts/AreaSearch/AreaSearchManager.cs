@@ -123,7 +123,7 @@ namespace AreaSearch
                 minimumRect = m_RectList
                     .Where(rect =>
                     {
-                        return IsEnableRect(minimumRect, rect);
+                        return IsEnableRect(null, rect);
                     })
                     .OrderBy(rect => rect.Cost)
                     .FirstOrDefault();

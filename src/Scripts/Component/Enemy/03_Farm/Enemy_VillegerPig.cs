@@ -250,6 +250,8 @@ namespace Enemy.Farm
         {
             m_Animator.Play(m_HighAttackStateName, 0, 0);
 
+            yield return null;
+
             yield return new WaitWhile(() => {
                 return m_Animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1;
             });
@@ -259,6 +261,8 @@ namespace Enemy.Farm
         IEnumerator _LowAttack()
         {
             m_Animator.Play(m_LowAttackStateName, 0, 0);
+
+            yield return null;
 
             yield return new WaitWhile(() => {
                 return m_Animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1;

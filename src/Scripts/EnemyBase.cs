@@ -163,7 +163,7 @@ public class EnemyBase : MonoBehaviour
     protected void SetEnableBody(bool isEnable)
     {
         int bodyLayer = LayerMask.NameToLayer("EnemyBody");
-        foreach (var child in this.GetComponentsInChildren<Component>())
+        foreach (var child in this.GetComponentsInChildren<Component>(true))
         {
             if (child.gameObject.layer == bodyLayer)
             {

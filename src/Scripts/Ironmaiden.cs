@@ -176,6 +176,7 @@ public class Ironmaiden : EnemyBase
     private void _ResetParameter()
     {
         this.m_PlayerMoveAction.otherForceSpeed = 0f;
+        this.m_PlayerControler.InputDirection = false;
         this.m_DeadArea.enabled = false;
     }
 };

@@ -38,6 +38,7 @@ public class ClearChangeScene : MonoBehaviour
             // 仕方ないからコレもチェック・・・
             if( null == manager ) { break; }
             if( null == playerControler ) { break; }
+            if( Finder.SearchOwner<PlayerControler>( inCollider ) != playerControler ) { break; }
 
             // プレイヤーの移動量を変更する
             var playerMoveAction = playerControler.gameObject.GetComponent<MoveAction>();

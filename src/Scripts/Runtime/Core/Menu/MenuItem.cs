@@ -88,6 +88,12 @@ namespace Menu
                 m_ReactiveDisposableArray.Add(dy.AddTo(gameObject));
             }
 
+            if (m_SpriteChanger != null)
+            {
+                Destroy(m_SpriteChanger);
+                m_SpriteChanger = null;
+            }
+
             if (ItemData.LcSpriteContainer != null)
             {
                 // 最も多言語化できる
@@ -97,11 +103,6 @@ namespace Menu
             }
             else if (ItemData.Sprite != null)
             {
-                if (m_SpriteChanger != null)
-                {
-                    Destroy(m_SpriteChanger);
-                    m_SpriteChanger = null;
-                }
                 // 多言語化できない
                 m_Image.sprite = ItemData.Sprite;
             }

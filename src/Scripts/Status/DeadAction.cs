@@ -36,6 +36,7 @@ public class DeadAction : MonoBehaviour
 
     HP_Status m_HP_Status;
     Rigidbody2D m_Rigidbody2D;
+    bool m_IsFallStopped;
 
     void Awake()
     {
@@ -68,6 +69,7 @@ public class DeadAction : MonoBehaviour
         {
             m_Rigidbody2D.velocity = Vector2.zero;
             m_Rigidbody2D.isKinematic = true;
+            m_IsFallStopped = true;
         }
     }
 
@@ -79,6 +81,12 @@ public class DeadAction : MonoBehaviour
         if (m_HP_Status != null)
         {
             m_HP_Status.ResetHP();
+        }
+
+        if (m_IsFallStopped)
+        {
+            m_Rigidbody2D.isKinematic = false;
+            m_IsFallStopped = false;
         }
 
         killerWeapon = null;

@@ -83,6 +83,7 @@ public class Laboratory4Go : MonoBehaviour, ISequenceObserver
 
                 data.m_Animator.gameObject.SetActive(false);
             }
+            selectData.m_Animator.gameObject.SetActive(true);
         }
 
         stageHash.SetString(GameOverNameID, string.Empty);

@@ -115,6 +115,7 @@ public class NightmareSpider : EnemyBase
 	void _SetState(State inState)
 	{
 		StopAllCoroutines();
+		m_Collider2dHold.enabled = false;
 		switch (inState)
 		{
 			case State.Wait:
@@ -253,7 +254,7 @@ public class NightmareSpider : EnemyBase
 	{
 		var fromLength = m_SpringJoint2D.distance;
 		var toLength = length;
-		var timeMax = (toLength - fromLength) / speed;
+		var timeMax = Mathf.Abs(toLength - fromLength) / speed;
 
 		yield return _YMove(toLength, timeMax);
 	}

@@ -281,7 +281,11 @@ namespace NORROVIO.BehaviourTree
 				return false;
 			}
 			if (this._combatEatExection) {
-				return true;
+				if (this._playerManager.applyEatAnimation) {
+					return true;
+				}
+				this._combatEatExection = false;
+				return false;
 			}
 			if (this._playerManager.applyEatAnimation) {
 				this.AllReset ();

@@ -17,6 +17,7 @@ namespace Tests
         [UnityTest]
         public IEnumerator JumpTestWithEnumeratorPasses()
         {
+            yield return null;
             var player = GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerControler>();
             var ground = player.GetComponent<GroundChecker>();
             yield return Finder.GetManager<InputManager>()?.GetEndNewSceneSetup();

@@ -166,7 +166,7 @@ public class Underground4 : MonoBehaviour, ISequenceObserver
 
         Finder.GetManager<EnemyManager>().SortEnemyRenderer();
         m_PriestBody.enabled = true;
-        yield return new WaitUntil(() => m_PriesVisibleArea.IsTouching(playerBody) || m_PriestDamagedAction.isDamaged);
+        yield return new WaitUntil(() => !m_PriesVisibleArea.IsTouching(playerBody) || m_PriestDamagedAction.isDamaged);
         m_PriestBody.enabled = false;
 
     }

@@ -179,7 +179,9 @@ public class ParasiteShooterBase : MonoBehaviour
 	public void StopAllShooter()
 	{
 		foreach( var p in m_ParamArray ) {
-			p.Animator.gameObject.SetActive( false );
+			if( p.Animator != null ) {
+				p.Animator.gameObject.SetActive( false );
+			}
 		}
 	}
 

@@ -52,7 +52,7 @@ public class ParasiteShooterBase : MonoBehaviour
 	#endregion
 	#region MonoBehaviour
 
-	private void Awake()
+	protected void Awake()
 	{
 		if( m_ParamArray == null ) {
 			return;

@@ -23,6 +23,7 @@ public class ParasiteShooterVillage : ParasiteShooterBase {
 
 	private void Awake()
 	{
+		base.Awake();
 		PlayerControler player = GameObject.FindGameObjectWithTag( "Player" ).GetComponent<PlayerControler>();
 		m_PlayerBody = player.transform.Find( "body" ).GetComponent<Collider2D>();
 

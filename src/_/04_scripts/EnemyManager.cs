@@ -55,6 +55,10 @@ public class EnemyManager : ManagerBase
 			{
 				if( _enemyBase.m_IgnoreAutoEnemyDCulling )
 				{
+					if( _player != null )
+					{
+						_player.enabled = true;
+					}
 					shown = true;
 					return;
 				}

@@ -82,9 +82,12 @@ public class BehaviourTreeTests : EngineTest
     [Fact]
     public void CompositesRunTheirChildrenByTheirOwnRule()
     {
-        BehaviourPlayer selector = null, multi = null, random = null, from1 = null;
+        BehaviourPlayer selector = null, multi = null, judged = null, random = null, from1 = null;
         Room(() =>
         {
+            // MultiExection(judged at the end: Success once all succeed)[a, Sequence[b, wait 0.2 s]]
+            judged = Enemy(-15f, Tree(N("MultiExection", "{'multiType':0,'judgeEnd':true}", 2, 3),
+                Inc("a"), N("Sequence", "{}", 4, 5), Inc("b"), Wait("0.2")));
             // Selector[Sequence[a, Failure, b], c, d]
             selector = Enemy(-12f, Tree(N("Selector", "{}", 2, 6, 7), N("Sequence", "{}", 3, 4, 5),
                 Inc("a"), Ret(Failure), Inc("b"), Inc("c"), Inc("d")));
@@ -108,6 +111,9 @@ public class BehaviourTreeTests : EngineTest
         Assert.Equal(new[] { 1, 1 }, Counts(multi, "a", "b"));
         Assert.True(EngineHost.RunUntil(() => Count(multi, "b") == 3, 120));
         Assert.Equal(3, Count(multi, "a"));
+        // So does one that judges at the end, once no child runs and none failed.
+        Assert.True(EngineHost.RunUntil(() => Count(judged, "b") == 3, 120));
+        Assert.Equal(3, Count(judged, "a"));
 
         // Selector_From1 checks from its first child every tick and drops the running branch once it passes.
         Assert.Equal(1, Count(from1, "a"));
@@ -194,6 +200,11 @@ public class BehaviourTreeTests : EngineTest
         Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip.name == "se_hit");
         Assert.True(crate == null);
         Assert.Equal(1, Count(bp, "a"));
+
+        // On the next pass the crate is already gone: the enemy itself stays.
+        EngineHost.RunSeconds(0.8f);
+        Assert.True(bp != null);
+        Assert.Equal(2, Count(bp, "a"));
     }
 
     [Fact]

@@ -130,12 +130,20 @@ public class EnemyTests : EnemyRoomTest
     [Fact]
     public void EnemyOffCameraStaysCulledUntilTheCameraReachesIt()
     {
-        EnemyBase near = null, far = null;
+        EnemyBase near = null, far = null, exempt = null;
         Room(Vector3.zero, enemies =>
         {
             near = Enemy(enemies, "near", new Vector3(-1, 0, 0), 1).AddComponent<EnemyBase>();
             far = Enemy(enemies, "far", new Vector3(6, 0, 0), 1).AddComponent<EnemyBase>();
+            exempt = Enemy(enemies, "exempt", new Vector3(20, 0, 0), 1).AddComponent<EnemyBase>();
+            exempt.m_IgnoreAutoEnemyDCulling = true;
+            var tree = exempt.gameObject.AddComponent<NORROVIO.BehaviourTree.BehaviourPlayer>();
+            tree.jsonFile = new TextAsset(("{'listHierarchyNode':[{'name':'Root','index':0,'children':[1]},{'name':'ActTimer','index':1,'children':[]}],"
+                + "'serializableData':{'dataListRoot':{'dataList':[{'index':0,'data':{}}]},'dataListActTimer':{'dataList':[{'index':1,'data':{'label':'10'}}]}}}").Replace('\'', '"'));
+            tree.bt_paramArrays = new NORROVIO.BehaviourTree.BT_ParamArray[0];
         });
+        // one exempt from culling runs its tree wherever it stands
+        Assert.True(EngineHost.RunUntil(() => exempt.GetComponent<NORROVIO.BehaviourTree.BehaviourPlayer>().isLoaded, 10));
         Assert.True(near.enabled && near.IsSetupComplete);
         Assert.False(near.GetComponent<DamagedAction>().cullingInvincible);
         Assert.False(far.enabled || far.IsSetupComplete);

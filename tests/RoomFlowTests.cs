@@ -120,6 +120,21 @@ public class RoomFlowTests : RoomScene
         }
     }
 
+    [Fact]
+    public void SilentGameOver_EndsWithTheNextRoom_WhoseDoorCarriesTheHpOn()
+    {
+        Room("Laboratory5", null);
+        Room("Laboratory4", root => Area(root, "Door", 2f).gameObject.AddComponent<ChangeScene>().sceneName = "Laboratory3");
+        Room("Laboratory3", null);
+        Enter("Laboratory5");
+        Players.RiseSilentGameOver();   // as Laboratory5GoYuri does
+        Enter("Laboratory4");
+        player.GetComponent<HP_Status>().hp = 2;
+        Check(Hold(KeyCode.RightArrow, () => Sequence.changeSceneIsCalled, 5), "the player takes the door");
+        Check(RunUntil(() => Sequence.GetCurrentSceneName() == "Laboratory3" && !Sequence.nowChanging, 10), "Laboratory3 loads");
+        Assert.Equal(2, player.GetComponent<HP_Status>().hp);
+    }
+
     [Theory]
     [InlineData(typeof(BindDead), "game over")]
     [InlineData(typeof(DeadLineGameOver), "game over")]

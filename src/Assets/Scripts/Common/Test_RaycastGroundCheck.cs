@@ -1,15 +1,15 @@
 using UnityEngine;
 
-public class Test_GroundChecker : MonoBehaviour
-{
+public class Test_RaycastGroundCheck : MonoBehaviour {
 
-    public GroundChecker groundChecker;
+	public GroundChecker groundChecker;
 
+   
 
     void OnGUI()
     {
         var tmp = this.groundChecker;
-        GUILayout.Label("isGround: " + tmp.isGround.ToString());
-        GUILayout.Label("isGlide : " + tmp.isGlide.ToString());
+
+        GUILayout.Label("state :  " + tmp.state);
     }
 }

@@ -2,7 +2,7 @@ using Enemy.Farm;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 24: the Farm's enemies (VillagerFat's jump tackle).</summary>
+/// <summary>The Farm's enemies (VillagerFat's jump tackle).</summary>
 public class EnemyFarmTests : EnemyRoomTest
 {
     [Fact]

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Job 26: the forest's and village's enemies (Cook, BabyDan's weak point).</summary>
+/// <summary>The forest's and village's enemies (Cook, BabyDan's weak point).</summary>
 public class EnemyForestTests : EnemyRoomTest
 {
     [Fact]

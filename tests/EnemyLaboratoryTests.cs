@@ -6,7 +6,7 @@ using UnityEngine;
 using VsRabiane;
 using Xunit;
 
-/// <summary>Job 23: the Laboratory's enemies (RatKing, DarkRabiane's follower and its path search).</summary>
+/// <summary>The Laboratory's enemies (RatKing, DarkRabiane's follower and its path search).</summary>
 public class EnemyLaboratoryTests : EnemyRoomTest
 {
     /// <summary>The RatKing boss at the origin as its prefab holds it; <paramref name="setup"/> picks its moves.</summary>

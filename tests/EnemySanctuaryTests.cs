@@ -2,7 +2,7 @@ using NORROVIO.Start;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 25: the Sanctuary's enemies (the Ironmaiden's spears).</summary>
+/// <summary>The Sanctuary's enemies (the Ironmaiden's spears).</summary>
 public class EnemySanctuaryTests : EnemyRoomTest
 {
     /// <summary>A spear hovering at <paramref name="at"/>, its long body reaching down to the floor.</summary>

@@ -124,7 +124,7 @@ public abstract class EnemyRoomTest : EngineTest
     }
 }
 
-/// <summary>Job 22: the rules every enemy rests on (culling, sorting, pools, spawners, bullets).</summary>
+/// <summary>The rules every enemy rests on (culling, sorting, pools, spawners, bullets).</summary>
 public class EnemyTests : EnemyRoomTest
 {
     [Fact]

@@ -314,4 +314,16 @@ public class EnemyTests : EnemyRoomTest
         Assert.Single(dropped);
         Assert.Equal(-1f, dropped[0].transform.localScale.x);
     }
+
+    [Fact]
+    public void MoverWithoutAnimatorStillTellsWhetherItMoves()
+    {
+        var mover = new GameObject("Lift").AddComponent<MoveAction>();
+        mover.Move(1f);
+        EngineHost.Step();
+        Assert.True(mover.IsMovingLocal);
+        mover.Move(0f);
+        EngineHost.Step();
+        Assert.False(mover.IsMovingLocal);
+    }
 }

@@ -178,6 +178,7 @@ public class MoveAction : MonoBehaviour , IPausable
         Move(speed);
 
         currentAdditiveRate = _CalcNowRate();
+        m_LocalMoving.Value = isMoving;
 
         if (animator == null)
         {
@@ -192,8 +193,6 @@ public class MoveAction : MonoBehaviour , IPausable
         {
             animator.speed = 1f;
         }
-
-        m_LocalMoving.Value = isMoving;
     }
 
     public void Pause()

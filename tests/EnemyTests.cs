@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using NORROVIO.AnimationSupport.Function;
 using NORROVIO.Start;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -325,5 +326,42 @@ public class EnemyTests : EnemyRoomTest
         mover.Move(0f);
         EngineHost.Step();
         Assert.False(mover.IsMovingLocal);
+    }
+
+    [Fact]
+    public void ParasiteShotFromItsAnimationEventGetsTheShootersIgnoreRule()
+    {
+        ParasiteShooterVillage shooter = null;
+        Room(Vector3.zero, enemies =>
+        {
+            var parasite = EngineHost.BuildPrefab("Parasite", go =>
+            {
+                Body(go, 1);
+                go.AddComponent<DamageSender>();
+                var villagerParasite = go.AddComponent<VillagerParasite>();
+                villagerParasite.m_GroundCollider = Area(go, "ground", new Vector2(0.2f, 0.1f), Vector2.zero);
+                villagerParasite.m_HoldArea = Area(go, "hold", new Vector2(0.3f, 0.3f), Vector2.zero);
+            });
+            var holder = GameScenes.Child(enemies, "Shooter");
+            holder.SetActive(false);   // filled as the scene serializes it, then woken
+            holder.transform.position = new Vector3(-3, 0, 0);
+            holder.AddComponent<Animator>();
+            shooter = holder.AddComponent<ParasiteShooterVillage>();
+            shooter.m_Collider = Area(holder, "area", new Vector2(0.5f, 0.5f), Vector2.zero);
+            shooter.m_FallY = holder.transform;
+            shooter.m_VillagerParasite = parasite.GetComponent<VillagerParasite>();
+            shooter.m_AnimationName = "shoot";
+            var position = GameScenes.Child(holder, "position");
+            position.transform.localPosition = new Vector3(0, 2, 0);
+            position.AddComponent<Animator>();
+            position.AddComponent<VariousAnimEvent>();
+            shooter.m_ParamArray = new[] { new ParasiteShooterBase.Param { m_Position = position.transform, m_FallMag = 1 } };
+            holder.SetActive(true);
+        });
+        Assert.Null(shooter.OutParasite(1));   // its position plays the animation, whose event shoots
+        shooter.m_ParamArray[0].m_Position.GetComponent<VariousAnimEvent>().VAE_Func("OutParasite");
+        var shot = Object.FindObjectsOfType<VillagerParasite>().Single();
+        Assert.NotNull(shot.isIgnoreEvent);
+        Assert.True(shot.isIgnoreEvent(shot.transform, null));   // above the fall line
     }
 }

@@ -100,7 +100,7 @@ public class ParasiteShooterBase : MonoBehaviour
 	/// 寄生体射出
 	/// </summary>
 	/// <param name="index">相対的なインデックス(1~)</param>
-	private VillagerParasite _OutParasite( int index )
+	protected virtual VillagerParasite _OutParasite( int index )
 	{
 		var paramIndex = index - 1;
 		var param = m_ParamArray[ paramIndex ];

@@ -15,9 +15,9 @@ public class ParasiteShooterSanctuary : ParasiteShooterBase {
 	/// <summary>
 	/// 特殊な射出。インデックス指定で射出設定を無視して射出可能。
 	/// </summary>
-	public override VillagerParasite OutParasite( int index )
+	protected override VillagerParasite _OutParasite( int index )
 	{
-		var parasite = base.OutParasite( index );
+		var parasite = base._OutParasite( index );
 		if( parasite != null ) {
 			parasite.isIgnoreEvent = m_Sanctuary.IgnoreArrowEvent;
 		}
